@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.IO;
 using System.Reflection;
-using ssv4comm;
+using SimSANs_v4_Common;
 
 namespace SimSANs_v4_MgmtAgent
 {
@@ -129,9 +129,15 @@ namespace SimSANs_v4_MgmtAgent
                 String logMessage = preFix + newMsg + "\n";
                 // New entries are prepended, so the newest shows at the top of the box.
                 m_logMessage = logMessage + m_logMessage;
-                richTextBoxMessages.Clear();
-
-                richTextBoxMessages.Text = m_logMessage;
+                // Socket and timer threads log too; the box is only written on its own thread.
+                if (this.InvokeRequired)
+                {
+                    this.BeginInvoke(new MethodInvoker(_ssShowLog));
+                }
+                else
+                {
+                    _ssShowLog();
+                }
 
                 m_logAccessLock.ReleaseMutex();
                 isLogLockAcquired = false;
@@ -146,6 +152,18 @@ namespace SimSANs_v4_MgmtAgent
                 }
                 MessageBox.Show("LOG Exception: " + e.Message);
             }
+        }
+
+        private void _ssShowLog()
+        {
+            richTextBoxMessages.Clear();
+
+            richTextBoxMessages.Text = m_logMessage;
+        }
+
+        public void m_writeLog(String newMsg)
+        {
+            m_writeLog(newMsg, 0);
         }
         #endregion
 
@@ -795,8 +813,7 @@ namespace SimSANs_v4_MgmtAgent
                     uint clientId = clientNode.m_clientId;
                     if (clientNode.m_nodeType == 2)
                     {
-                        clientNode.Text = @"x  " + String.Format("{0,-32:D}", clientNode.m_ipAddr.ToString()) + clientId.ToString("X4") + @"        " + clientNode.m_phyPath;
-                        clientNode.ForeColor = Color.Black;
+                        clientNode.ssUpdateConNodeText();
                     }
                     else if (clientNode.m_nodeType == 4)
                     {

@@ -124,8 +124,7 @@ namespace SimSANs_v4_MgmtAgent
 
                         if (theClient.m_nodeType == 2) 
                         { 
-                            theClient.Text = "x  " + string.Format("{0,-32:D}", theClient.m_ipAddr.ToString()) + cId.ToString("X4") + "        " + theClient.m_phyPath;
-                            theClient.ForeColor = Color.Black;
+                            theClient.ssUpdateConNodeText();
                         }
                         else if (theClient.m_nodeType == 4) { theClient.ssUpdateEngNodeText(); }
                     }
@@ -161,8 +160,7 @@ namespace SimSANs_v4_MgmtAgent
 
                         if (theClient.m_nodeType == 2) 
                         { 
-                            theClient.Text = "x  " + string.Format("{0,-32:D}", theClient.m_ipAddr.ToString()) + cId.ToString("X4") + "        " + theClient.m_phyPath;
-                            theClient.ForeColor = Color.Black;
+                            theClient.ssUpdateConNodeText();
                         }
                         else if (theClient.m_nodeType == 4) { theClient.ssUpdateEngNodeText(); }
                     }

@@ -10,6 +10,7 @@ namespace SimSANs_v4_MgmtAgent
   public partial class SsClientNode : SsTreeNode
   {
     private const string STR_ENG_IN_STATR = "Engine being launched";
+    private const int NODE_TYPE_ENG = SsConst.NODE_TYPE_ENGINE;
 
     // Network connection status
     public SsAgentMainWindow    m_mainWindow;
@@ -109,6 +110,12 @@ namespace SimSANs_v4_MgmtAgent
      */
     public void ssUpdateEngNodeText()
     {
+      // Called from socket and timer threads: the tree is only written on its own thread
+      if ((this.TreeView != null) && this.TreeView.InvokeRequired)
+      {
+        this.TreeView.BeginInvoke(new MethodInvoker(ssUpdateEngNodeText));
+        return;
+      }
       string strEngOwnerId = "----";
       // An owner id of zero means unlocked, shown as four hyphens so the column width matches a
       // four-digit hex id.
@@ -136,6 +143,18 @@ namespace SimSANs_v4_MgmtAgent
                     "        " + this.m_phyPath;
         this.ForeColor = System.Drawing.Color.Black;
       }
+    }
+
+    // Shows a console node as disconnected
+    public void ssUpdateConNodeText()
+    {
+      if ((this.TreeView != null) && this.TreeView.InvokeRequired)
+      {
+        this.TreeView.BeginInvoke(new MethodInvoker(ssUpdateConNodeText));
+        return;
+      }
+      this.Text = "x  " + string.Format("{0,-32:D}", m_ipAddr.ToString()) + m_clientId.ToString("X4") + "        " + m_phyPath;
+      this.ForeColor = System.Drawing.Color.Black;
     }
 
     /// <summary>

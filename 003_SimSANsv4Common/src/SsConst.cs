@@ -181,6 +181,9 @@ namespace SimSANs_v4_Common
 	public const int SIZE_HDR_VSAN                  = (SIZE_BYTE_64 + SIZE_BYTE_8 );
 	
 	public const int SIZE_HDR_VSANDB		        = (SIZE_BYTE_16 + SIZE_BYTE_8 );
+	public const int VSAN_SIZE                      = SIZE_HDR_VSAN;
+	public const int VSAN_DATABASE_SIZE             = SIZE_HDR_VSANDB;
+	public const int SS_WWN_SIZE                    = SIZE_BYTE_8;
 	public const int SIZE_PKT_VSAN_SNS              =    0;
 	public const int SIZE_HDR_VSAN_ZS               =    0;
 
@@ -296,6 +299,37 @@ namespace SimSANs_v4_Common
 	
 	public const uint CMND_CODE_DUMMY					= 0xff;
 	// Command Codes
+	// The agent's names for the command codes above
+	public const uint ssCmd_login = CMND_CODE_CLIENT_LOGIN;
+	public const uint ssCmd_engine_populate = CMND_CODE_POPULATE_ENG;
+	public const uint ssCmd_lock_engine = CMND_CODE_LOCK_ENG;
+	public const uint ssCmd_unlock_engine = CMND_CODE_UNLOCK_ENG;
+	public const uint ssCmd_run_eng = CMND_CODE_START_ENG;
+	public const uint ssCmd_pause_eng = CMND_CODE_PAUSE_ENG;
+	public const uint ssCmd_stop_eng = CMND_CODE_STOP_ENG;
+	public const uint ssCmd_load_eng = CMND_CODE_LOAD_ENG_ONLINE;
+	public const uint ssCmd_load_eng_offline = CMND_CODE_LOAD_ENG_OFFLINE;
+	public const uint ssCmd_save_eng = CMND_CODE_SAVE_ENG;
+	public const uint ssCmd_trace = CMND_CODE_START_TRACE;
+	public const uint ssCmd_stop_trace = CMND_CODE_STOP_TRACE;
+	public const uint ssCmd_host_chQdepth = CMND_CODE_COLLECT_TRACE;
+	public const uint ssCmd_fc_hostAddIogen = CMND_CODE_GET_DEV_IOSTATS;
+	public const uint ssCmd_fc_asLun = CMND_CODE_FAST_COMMIT_ENABLE_IOGEN;
+	public const uint ssCmd_fc_luUnMap = CMND_CODE_FAST_COMMIT_DISABLE_IOGEN;
+	public const uint ssCmd_fc_newLun = CMND_CODE_FAST_COMMIT_ASSIGN_NEW_DEV;
+	public const uint ssCmd_fc_luAttr = CMND_CODE_FAST_COMMIT_SCAN_SDEV;
+	public const uint ssCmd_fc_luAdd = CMND_CODE_FAST_COMMIT_LU_ADD_NEW_LUN;
+	public const uint ssCmd_fc_luAttrChange = CMND_CODE_FAST_COMMIT_LU_CHANGE_ATTR;
+	public const uint ssCmd_fc_luhosaNew = CMND_CODE_FAST_COMMIT_TGT_ADD_NEW_CLIENT;
+	public const uint ssCmd_fc_luhosaAddPort = CMND_CODE_FAST_COMMIT_CLIENT_ADD_PORT;
+	public const uint ssCmd_hs_newIogen = CMND_CODE_FAST_COMMIT_HOST_ADD_NEW_IOGEN;
+	public const uint ssCmd_iogen_attrChange = CMND_CODE_FAST_COMMIT_IOGEN_CHANGE_ATTR;
+	public const uint ssCmd_hs_chQdepth = CMND_CODE_FAST_COMMIT_HOST_CHANGE_QDEPTH;
+	public const uint ssCmd_get_allStats = CMND_CODE_GET_SNS;
+	public const uint ssCmd_velrinor_getStats = CMND_CODE_LOAD_SAVE_TRACE_PORT_SELECTION;
+	public const uint ssCmd_loadBackupConfigList = CMND_CODE_BAKCONF_LOAD_LIST;
+	public const uint ssCmd_useSelectedBackupConfig = CMND_CODE_BAKCONF_USE_IT;
+	public const uint ssCmd_saveBackupConfig = CMND_CODE_BAKCONF_SAVE_IT;
 	
 	// Status
 	public const uint STATUS_GOOD					    = 0x0;

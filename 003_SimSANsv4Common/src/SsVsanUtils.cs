@@ -5,6 +5,19 @@ using System.Reflection;
 
 namespace SimSANs_v4_Common
 {
+    public enum E_SS_YES_NO : uint { ssNo = 0, ssYes = 1 }
+
+    /// <summary>
+    /// Fixed header sizes of the VSAN switch module records in this file.
+    /// </summary>
+    public static class Sc
+    {
+        public const int c_SS_VSAN_MOD_SIZE = SsConst.SIZE_HDR_VSAN_SW_MOD;
+        public const int c_SS_VSAN_PSTRUCT_SIZE = SsConst.SIZE_HDR_VSAN_SW_MOD_PORT;
+        public const int c_SS_VSAN_LEPSTRUCT_SIZE = SsConst.SIZE_HDR_VSAN_SW_MOD_PORT_LEP;
+        public const int c_SS_VSAN_VPSTRUCT_SIZE = SsConst.SIZE_PKT_VSAN_SW_MOD_PORT_LEP_NVP;
+    }
+
     /// <summary>
     /// A module record is a fixed header followed by its ports, and the header's first UInt32 gives
     /// the payload length. Example, using the field layouts in this file (module 32, port 48,

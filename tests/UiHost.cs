@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SimSANs.Tests
+{
+    // Runs one program window on its own UI thread, as the program's Main does, in a run folder
+    // copied from stubs/agent (the agent works in its current directory).
+    public sealed class UiHost<T> : IDisposable where T : Form
+    {
+        public T Window;
+        private Thread m_thread;
+
+        public static string RepoRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "SimSANs.sln"))) { dir = Path.GetDirectoryName(dir); }
+            return dir;
+        }
+
+        public static string NewAgentFolder()
+        {
+            string runDir = Path.Combine(Path.GetTempPath(), "simsans_" + Guid.NewGuid().ToString("N"));
+            CopyDir(Path.Combine(RepoRoot(), "stubs", "agent"), runDir);
+            return runDir;
+        }
+
+        public static void CopyDir(string src, string dst)
+        {
+            Directory.CreateDirectory(dst);
+            foreach (string f in Directory.GetFiles(src)) { File.Copy(f, Path.Combine(dst, Path.GetFileName(f)), true); }
+            foreach (string d in Directory.GetDirectories(src)) { CopyDir(d, Path.Combine(dst, Path.GetFileName(d))); }
+        }
+
+        public UiHost(Func<T> create)
+        {
+            ManualResetEvent shown = new ManualResetEvent(false);
+            Exception err = null;
+            m_thread = new Thread(() =>
+            {
+                try
+                {
+                    Window = create();
+                    Window.Shown += (s, e) => shown.Set();
+                    Application.Run(Window);
+                }
+                catch (Exception e) { err = e; shown.Set(); }
+            });
+            m_thread.SetApartmentState(ApartmentState.STA);
+            m_thread.IsBackground = true;
+            m_thread.Start();
+            if (!shown.WaitOne(30000) || err != null) { throw new Exception("window did not start", err); }
+        }
+
+        public R Call<R>(Func<R> f) { return (R)Window.Invoke(f); }
+
+        public void Do(Action a) { Window.Invoke(a); }
+
+        public object Field(string name)
+        {
+            return Call(() => typeof(T).GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(Window));
+        }
+
+        public void Click(string buttonName)
+        {
+            Do(() => ((Button)typeof(T).GetField(buttonName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Window)).PerformClick());
+        }
+
+        // Waits for a condition that the program reaches on its own threads.
+        public static bool WaitFor(Func<bool> cond, int ms = 20000)
+        {
+            for (int t = 0; t < ms; t += 100)
+            {
+                if (cond()) { return true; }
+                Thread.Sleep(100);
+            }
+            return cond();
+        }
+
+        public void Dispose()
+        {
+            try { Do(() => Window.Close()); } catch (Exception) { }
+            m_thread.Join(5000);
+        }
+    }
+}
