@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Threading;
 using System.Windows.Forms;
 using System.Drawing;
-using SimSANs_v4_Comm;
 using SimSANs_v4_Common;
 
 namespace IxmeLin

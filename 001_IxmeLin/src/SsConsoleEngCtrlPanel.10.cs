@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 using System.Collections;
 using System.Collections.Generic;
 
-using BraveNor_v4_Common;
+using SimSANs_v4_Common;
 using System.Windows.Forms.DataVisualization.Charting;
 
 namespace IxmeLin

@@ -1,5 +1,3 @@
-using SimSANs_v4_ComWrapper;
-using SimSANs_v4_ComWrapper.TransMsg;
 using SimSANs_v4_Common;
 using ssconst = SimSANs_v4_Common.SsConst;
 using System;
@@ -9,7 +7,6 @@ using System.Windows.Forms;
 using System.Net.Sockets;
 using System.Windows.Forms.DataVisualization.Charting;
 
-using clrControl.SimConsole;
 
 namespace IxmeLin
 {

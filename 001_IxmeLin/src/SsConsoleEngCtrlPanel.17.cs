@@ -124,8 +124,8 @@ namespace IxmeLin
             // m_itemIdx picks which adapter of the SAN node to read.
             SsSanNodeTreeNode parentNode = (SsSanNodeTreeNode)nlAlNode.m_parentTreeNode;
 
-            BraveNor_v4_Common.SsOneNode oneSanNode = null;
-            BraveNor_v4_Common.SsOneNode undoOneSanNode = null;
+            SimSANs_v4_Common.SsOneNode oneSanNode = null;
+            SimSANs_v4_Common.SsOneNode undoOneSanNode = null;
 
             // Looks up the same SAN node twice, once in the working data and once in the undo
             // copy. The two results are compared field by field to decide whether undo is offered.
@@ -138,12 +138,12 @@ namespace IxmeLin
                 undoOneSanNode = this.nodeCommon_getNodeEntity(sanNodeIdx, sanNodeEntityType, this.m_nodeUndoDataCopy);
             }
 
-            BraveNor_v4_Common.SsOneNodeAdaptPort oneAlAdaptPort = null;
-            BraveNor_v4_Common.SsOneNodeAdaptPort undoOneAlAdaptPort = null;
-            BraveNor_v4_Common.SsOneNodeClient oneAlClient = null;
-            BraveNor_v4_Common.SsOneNodeClient undoOneAlClient = null;
-            BraveNor_v4_Common.SsOneNodeBackend oneNlBackend = null;
-            BraveNor_v4_Common.SsOneNodeBackend undoOneNlBackend = null;
+            SimSANs_v4_Common.SsOneNodeAdaptPort oneAlAdaptPort = null;
+            SimSANs_v4_Common.SsOneNodeAdaptPort undoOneAlAdaptPort = null;
+            SimSANs_v4_Common.SsOneNodeClient oneAlClient = null;
+            SimSANs_v4_Common.SsOneNodeClient undoOneAlClient = null;
+            SimSANs_v4_Common.SsOneNodeBackend oneNlBackend = null;
+            SimSANs_v4_Common.SsOneNodeBackend undoOneNlBackend = null;
 
             // The adapter port, client and backend are all looked up no matter which item was
             // picked. Each case reads only the one that fits it, and a lookup that fails leaves
@@ -541,7 +541,7 @@ namespace IxmeLin
                         SsConsoleEngCtrlPanel.SsSanNodeTreeNode adaptTreeNode = parentNode;
                         int adaptTreeNodeItemIdx = adaptTreeNode.m_itemIdx;
 
-                        BraveNor_v4_Common.SsOneNodeAdapt thisOneSanNodeAdapt = nodeCommon_getAdaptData(
+                        SimSANs_v4_Common.SsOneNodeAdapt thisOneSanNodeAdapt = nodeCommon_getAdaptData(
                             sanNodeIdx, adaptTreeNodeItemIdx, sanNodeEntityType, this.m_nodeData);
 
                         if (thisOneSanNodeAdapt != null)
@@ -564,10 +564,10 @@ namespace IxmeLin
                         SsConsoleEngCtrlPanel.SsSanNodeTreeNode adaptTreeNode = parentNode;
                         int adaptTreeNodeItemIdx = adaptTreeNode.m_itemIdx;
 
-                        BraveNor_v4_Common.SsOneNodeAdapt undoThisOneSanNodeAdapt = nodeCommon_getAdaptData(
+                        SimSANs_v4_Common.SsOneNodeAdapt undoThisOneSanNodeAdapt = nodeCommon_getAdaptData(
                             sanNodeIdx, adaptTreeNodeItemIdx, sanNodeEntityType, this.m_nodeUndoDataCopy);
 
-                        BraveNor_v4_Common.SsOneNodeAdapt thisOneSanNodeAdapt = nodeCommon_getAdaptData(
+                        SimSANs_v4_Common.SsOneNodeAdapt thisOneSanNodeAdapt = nodeCommon_getAdaptData(
                             sanNodeIdx, adaptTreeNodeItemIdx, sanNodeEntityType, this.m_nodeData);
 
                         if (undoThisOneSanNodeAdapt != null && thisOneSanNodeAdapt != null)
@@ -587,7 +587,7 @@ namespace IxmeLin
                     // The FEIB CPU settings apply only to nodes of type AL_FEIB_NODE, and every
                     // other node leaves the menu disabled. oneSanNode is dereferenced here before
                     // any null check, unlike the cases above.
-                    if (oneSanNode.m_nodeType != (uint)BraveNor_v4_Common.SsOneNode.OneNodeTypes.AL_FEIB_NODE)
+                    if (oneSanNode.m_nodeType != (uint)SimSANs_v4_Common.SsOneNode.OneNodeTypes.AL_FEIB_NODE)
                         break;
 
                     this.toolStripMenuItem_nodeOffline_feibCpuCnt.Enabled = true;
@@ -604,10 +604,10 @@ namespace IxmeLin
                         SsConsoleEngCtrlPanel.SsSanNodeTreeNode adaptTreeNode = parentNode;
                         int adaptTreeNodeItemIdx = adaptTreeNode.m_itemIdx;
 
-                        BraveNor_v4_Common.SsOneNodeAdapt undoThisOneSanNodeAdapt = nodeCommon_getAdaptData(
+                        SimSANs_v4_Common.SsOneNodeAdapt undoThisOneSanNodeAdapt = nodeCommon_getAdaptData(
                             sanNodeIdx, adaptTreeNodeItemIdx, sanNodeEntityType, this.m_nodeUndoDataCopy);
 
-                        BraveNor_v4_Common.SsOneNodeAdapt thisOneSanNodeAdapt = nodeCommon_getAdaptData(
+                        SimSANs_v4_Common.SsOneNodeAdapt thisOneSanNodeAdapt = nodeCommon_getAdaptData(
                             sanNodeIdx, adaptTreeNodeItemIdx, sanNodeEntityType, this.m_nodeData);
 
                         if (undoThisOneSanNodeAdapt != null && thisOneSanNodeAdapt != null)
@@ -625,7 +625,7 @@ namespace IxmeLin
 
                 case 5003:
 
-                    if (oneSanNode.m_nodeType != (uint)BraveNor_v4_Common.SsOneNode.OneNodeTypes.AL_FEIB_NODE)
+                    if (oneSanNode.m_nodeType != (uint)SimSANs_v4_Common.SsOneNode.OneNodeTypes.AL_FEIB_NODE)
                         break;
 
                     this.toolStripMenuItem_nodeOffline_feibCpuModel.Enabled = true;
@@ -638,10 +638,10 @@ namespace IxmeLin
                         SsConsoleEngCtrlPanel.SsSanNodeTreeNode adaptTreeNode = parentNode;
                         int adaptTreeNodeItemIdx = adaptTreeNode.m_itemIdx;
 
-                        BraveNor_v4_Common.SsOneNodeAdapt undoThisOneSanNodeAdapt = nodeCommon_getAdaptData(
+                        SimSANs_v4_Common.SsOneNodeAdapt undoThisOneSanNodeAdapt = nodeCommon_getAdaptData(
                             sanNodeIdx, adaptTreeNodeItemIdx, sanNodeEntityType, this.m_nodeUndoDataCopy);
 
-                        BraveNor_v4_Common.SsOneNodeAdapt thisOneSanNodeAdapt = nodeCommon_getAdaptData(
+                        SimSANs_v4_Common.SsOneNodeAdapt thisOneSanNodeAdapt = nodeCommon_getAdaptData(
                             sanNodeIdx, adaptTreeNodeItemIdx, sanNodeEntityType, this.m_nodeData);
 
 

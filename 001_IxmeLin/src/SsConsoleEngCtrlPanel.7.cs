@@ -51,15 +51,8 @@ namespace IxmeLin
         /// SANSW_NODE_TYPE_PORT_MXID as its required payload length, so changing it changes that
         /// check too.
         /// </summary>
-        public const int SANSW_NODE_TYPE_PORT_BB = 12;
-        public const int SANSW_NODE_TYPE_PORT_RXBUF = 13;
-        public const int SANSW_NODE_TYPE_PORT_EXCH_ALLOC = 14;
-        public const int SANSW_NODE_TYPE_PORT_EXCH_FREE = 15;
-        public const int SANSW_NODE_TYPE_PORT_VSAN = 17;
-        public const int SANSW_NODE_TYPE_PORT_VLAN = 18;
         public const int SANSW_NODE_TYPE_PORT_FRMSIZE = 19;
         public const int SANSW_NODE_TYPE_PORT_LOGI = 22;
-        public const int SANSW_NODE_TYPE_PORT_MX_ROOT = 23;
         public const int SANSW_NODE_TYPE_PORT_MXID = 24;
 
         // Engineer control panel specific

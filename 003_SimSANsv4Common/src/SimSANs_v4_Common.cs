@@ -186,9 +186,17 @@ namespace SimSANs_v4_Common
                     Array.Copy(tmpPhyPath, phyPathBuff, (UInt32)m_phyPathStrLen);
                 }
 
-                // The engine name is never packed by this method, so m_engNameBuffLen keeps
-                // whatever value it already holds. A nonzero value would count toward the payload
-                // size without any bytes being written for it.
+                // The engine name is packed the same way, ahead of the path.
+                byte[] engNameBuff = null;
+                m_engNameStrLen = (UInt32)m_engNameStr.Length;
+                m_engNameBuffLen = 0;
+                if (m_engNameStrLen > 0)
+                {
+                    m_engNameBuffLen = (((UInt32)(m_engNameStrLen / 8)) + 1) * 8;
+                    engNameBuff = new byte[(UInt32)m_engNameBuffLen];
+                    Array.Copy(SsConst.ssStringToByteArray(m_engNameStr), engNameBuff, (UInt32)m_engNameStrLen);
+                }
+
                 m_payloadSize = m_engNameBuffLen + m_phyPathBuffLen;
 
                 int totalSize = 48 + (int)m_payloadSize;
@@ -217,6 +225,10 @@ namespace SimSANs_v4_Common
                 bw.Write(m_reserved_3);
                 bw.Write(m_reserved_4);
 
+                if ((m_engNameBuffLen > 0) && (engNameBuff != null))
+                {
+                    bw.Write(engNameBuff, 0, (int)m_engNameBuffLen);
+                }
                 if ((m_phyPathBuffLen > 0) && (phyPathBuff != null))
                 {
                     bw.Write(phyPathBuff, 0, (int)m_phyPathBuffLen);
