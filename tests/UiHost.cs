@@ -26,6 +26,11 @@ namespace SimSANs.Tests
         {
             string runDir = Path.Combine(Path.GetTempPath(), "simsans_" + Guid.NewGuid().ToString("N"));
             CopyDir(Path.Combine(RepoRoot(), "stubs", "agent"), runDir);
+            // the built engine stand-in goes into the sample engine's folder, as the README's start does
+            foreach (string f in new[] { "SimSANs_v4.exe", "SimSANs_v4_Common.dll" })
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, f), Path.Combine(runDir, "SimSANs_Engines", "Eng1", f));
+            }
             return runDir;
         }
 

@@ -511,6 +511,11 @@ namespace IxmeLin
                     }
                 }
 
+                // the tree view is only written on its own thread
+                MethodInvoker ssSetEngNodeText = delegate
+                {
+                try
+                {
                 engNode.Text =
                     String.Format("{0,-8:X}", engNode.m_engineId) +
                     ((engineState == SsPacket.SS_ENGINE_OFFLINE) ? "OFFLINE   " : 
@@ -531,6 +536,20 @@ namespace IxmeLin
                 else if (engineState == SsPacket.SS_ENGINE_OFFLINE)
                 {
                     engNode.ForeColor = System.Drawing.Color.Black;
+                }
+                }
+                catch (Exception ee)
+                {
+                    m_mainWindow.m_writeLog(m_cName + ee.Message, 0);
+                }
+                };
+                if ((this.TreeView != null) && this.TreeView.InvokeRequired)
+                {
+                    this.TreeView.BeginInvoke(ssSetEngNodeText);
+                }
+                else
+                {
+                    ssSetEngNodeText();
                 }
                 engNode.m_ecpAccessLock.WaitOne();
                 res = true;
@@ -2521,6 +2540,11 @@ namespace IxmeLin
                 }
 
                 iRx = (int)agentObj.m_socketSession.EndReceive(asyn);
+                if (iRx == 0)
+                {
+                    // zero bytes: the agent closed the connection
+                    throw new SocketException((int)SocketError.ConnectionReset);
+                }
 
                 if (agentObj.m_isBuffNew == true)
                 {

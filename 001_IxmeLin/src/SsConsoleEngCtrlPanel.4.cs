@@ -85,8 +85,8 @@ namespace IxmeLin
             int item_len = payTitleNode.m_itemByteLen;
 
             byte[] traceBuff = traceEntry.m_traceBuff;
-            byte taskCode = traceEntry.m_taskCode;
-            byte flags = traceEntry.m_fc4DataFlags;
+            byte taskCode = (byte)traceEntry.m_taskCode;
+            byte flags = (byte)traceEntry.m_fc4DataFlags;
 
             //- check data length
             if (item_len < SANSW_NODE_TYPE_SW_MOD_CPU_ID /*32*/)
@@ -439,8 +439,8 @@ namespace IxmeLin
             int item_len = payTitleNode.m_itemByteLen;
 
             byte[] traceBuff = traceEntry.m_traceBuff;
-            byte taskCode = traceEntry.m_taskCode;
-            byte flags = traceEntry.m_fc4DataFlags;
+            byte taskCode = (byte)traceEntry.m_taskCode;
+            byte flags = (byte)traceEntry.m_fc4DataFlags;
 
             //- check data length
             if (item_len!= SANSW_NODE_TYPE_PORT_BB /*12*/)

@@ -24,7 +24,7 @@ namespace IxmeLin {
 			itemOffset = payTitleNode.m_itemOffset;
 			itemByteLen = payTitleNode.m_itemByteLen;
 			byte[] buff = traceEntry.m_traceBuff;
-			int taskCode = traceEntry.m_taskCode;
+			int taskCode = (int)traceEntry.m_taskCode;
 			uint fc4DataFlags = traceEntry.m_fc4DataFlags;
 
 

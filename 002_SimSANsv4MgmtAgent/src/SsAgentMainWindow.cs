@@ -129,10 +129,15 @@ namespace SimSANs_v4_MgmtAgent
                 String logMessage = preFix + newMsg + "\n";
                 // New entries are prepended, so the newest shows at the top of the box.
                 m_logMessage = logMessage + m_logMessage;
-                // Socket and timer threads log too; the box is only written on its own thread.
+                // Socket and timer threads log too; the box is only written on its own thread,
+                // once for all the lines logged while a refresh is queued.
                 if (this.InvokeRequired)
                 {
-                    this.BeginInvoke(new MethodInvoker(_ssShowLog));
+                    if (!m_isLogShowPending)
+                    {
+                        m_isLogShowPending = true;
+                        this.BeginInvoke(new MethodInvoker(_ssShowLog));
+                    }
                 }
                 else
                 {
@@ -154,8 +159,11 @@ namespace SimSANs_v4_MgmtAgent
             }
         }
 
+        private volatile bool m_isLogShowPending = false;
+
         private void _ssShowLog()
         {
+            m_isLogShowPending = false;
             richTextBoxMessages.Clear();
 
             richTextBoxMessages.Text = m_logMessage;
@@ -488,11 +496,12 @@ namespace SimSANs_v4_MgmtAgent
             if (this.InvokeRequired)
             {
                 ssAddNodeCallback cb = new ssAddNodeCallback(_ssAddNode);
-                // BeginInvoke queues the add on the UI thread and returns at once. The node may
-                // not be in the tree yet when this call returns, so a lookup made right after can
-                // miss it.
-                this.BeginInvoke(cb, 
+                // BeginInvoke queues the add on the UI thread. The next receive looks the node up
+                // in the tree, so the add is waited for, but only for a while: the UI thread may
+                // itself be waiting for the end node lock that this thread holds.
+                IAsyncResult added = this.BeginInvoke(cb, 
                     new object[] {isConsole, clientNode});
+                added.AsyncWaitHandle.WaitOne(2000);
             }
             else
             {

@@ -251,6 +251,8 @@ namespace SimSANs_v4_Common
     /// </summary>
     public class SsCmndPopulateEngine
     {
+        public const int SsEngHdrSize = SsConst.SIZE_HDR_POPULATE_ENG;
+
         // Payload size
         public UInt32 m_payloadSize = 0;
 

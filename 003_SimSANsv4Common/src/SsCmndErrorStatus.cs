@@ -10,6 +10,8 @@ namespace SimSANs_v4_Common
 	/// </summary>
 	public class SsCmndErrorStatus
 	{
+		public const int SIZE_OF_ERR_MSG = SsConst.SIZE_CMND_ERR_HDR ;
+
 		public  uint    m_errMsgBufLen = 0 ;
 		public  uint    m_errMsgStrLen = 0 ;
 	

@@ -96,7 +96,25 @@ namespace SimSANs_v4_Common
     public const uint ENGINE_STATE_OFFLINE = 0;
     public const uint ENGINE_STATE_ONLINE  = 1;
     public const uint ENGINE_STATE_PAUSED  = 2;
+    public const uint SS_ENG_STATE_IDLE    = ENGINE_STATE_OFFLINE;
     // Engine State
+
+    // Engine control panel
+    public const uint SS_ENG_SAVECFG_OUTSTD_ROLLBACK = BIT_4; // outstanding node config save
+    public const int  SS_LOGAREA_UIENG = 0;                   // log severity of the panel
+
+    public const int  SANNODE_TYPE_CLIENT = ENTITY_TYPE_HOST;
+    public const int  SANNODE_TYPE_DEVICE = ENTITY_TYPE_DEV;
+    public const int  SS_NODE_TYPE_NULL   = ENTITY_TYPE_NONE;
+    public const int  SS_NODE_TYPE_HOST   = ENTITY_TYPE_HOST;
+
+    public const uint SANNODE_IOGEN_IS_ENABLED_TRUE = (uint)E_SS_YES_NO.ssYes;
+    public const uint DATA_DISTRI_STABLE = 1;                 // 2 is shaky
+
+    public const uint SS_REQ_SIZE_UNIT_BYTE  = 1;
+    public const uint SS_REQ_SIZE_UNIT_KBYTE = 2;
+    public const uint SS_REQ_SIZE_UNIT_MBYTE = 3;
+    // Engine control panel
 
     // Linecard
     public const int MAX_NUM_LINECARD  = 8;

@@ -14,6 +14,12 @@ namespace SimSANs_v4_Common
     /// </summary>
     public class SsOneNode : SsBaseObject
     {
+        // m_nodeType values: 1 is a host, 2 a storage device (the one with FEIB adapters)
+        public enum OneNodeTypes : uint
+        {
+            AL_FEIB_NODE = SsConst.ENTITY_TYPE_DEV
+        }
+
         public uint m_payloadSize = 0;
         public uint m_nodeType = 0;
         public uint m_nodeIdx = 0;

@@ -35,6 +35,78 @@ namespace SimSANs_v4_Common
 		public byte[]	m_reserved_11 = new byte[8] ;
 		public byte[]	m_reserved_12 = new byte[8] ;
 		public byte[]	m_dummyName = new byte[64] ;
+
+		// The console's names for the header sizes, flags, connection types, states and command codes
+		public const int	SS_PACKET_FIX_SIZE		= SsConst.SIZE_PKT_HDR ;
+		public const int	SIZE_OF_RESERVED_11		= SsConst.SIZE_BYTE_8 ;
+		public const int	SIZE_OF_RESERVED_12		= SsConst.SIZE_BYTE_8 ;
+		public const int	SIZE_OF_DUMMY_NAME		= SsConst.SIZE_BYTE_64 ;
+
+		public const uint	SS_CMND_OK				= SsConst.STATUS_GOOD ;
+		public const uint	SS_CMND_ERR				= SsConst.STATUS_FAIL ;
+		// reason of a rejected command whose size is wrong; the next free reason code
+		public const uint	SS_CMND_BAD_CMND_SIZE	= SsConst.STS_REASON_UNABLE_BAKCONF_SAVE_IT + 1 ;
+
+		public const uint	SS_CMND_TYPE_RESPONSE	= SsConst.FLAGS_RESPONSE ;	// mask
+		public const uint	SS_CMND_RESPONSE		= SsConst.FLAGS_RESPONSE ;	// value
+
+		// connection type a request arrives with, and the one its reply goes back with
+		public const uint	SS_CONNECT_ENGINE		= SsConst.CONN_TYPE_ENG2CON ;
+		public const uint	SS_CONNECT_ENGINE_ACK	= SsConst.CONN_TYPE_CON2ENG ;
+		public const uint	SS_CONNECT_CONSOLE		= SsConst.CONN_TYPE_AGENT2CON ;
+		public const uint	SS_CONNECT_CONSOLE_ACK	= SsConst.CONN_TYPE_CON2AGENT ;
+
+		public const uint	SS_ENGINE_OFFLINE		= SsConst.ENGINE_STATE_OFFLINE ;
+		public const uint	SS_ENGINE_RUNNING		= SsConst.ENGINE_STATE_ONLINE ;
+		public const uint	SS_ENGINE_PAUSED		= SsConst.ENGINE_STATE_PAUSED ;
+
+		public const uint	SSAPI_COMMAND_LOGIN						= SsConst.CMND_CODE_CLIENT_LOGIN ;
+		public const uint	SSAPI_COMMAND_ENGINE_POPULATE			= SsConst.CMND_CODE_POPULATE_ENG ;
+		public const uint	SSAPI_COMMAND_LOCK						= SsConst.CMND_CODE_LOCK_ENG ;
+		public const uint	SSAPI_COMMAND_UNLOCK					= SsConst.CMND_CODE_UNLOCK_ENG ;
+		public const uint	SSAPI_COMMAND_RUN						= SsConst.CMND_CODE_START_ENG ;
+		public const uint	SSAPI_COMMAND_PAUSE						= SsConst.CMND_CODE_PAUSE_ENG ;
+		public const uint	SSAPI_COMMAND_STOP						= SsConst.CMND_CODE_STOP_ENG ;
+		public const uint	SSAPI_COMMAND_LOAD_ONLINE				= SsConst.CMND_CODE_LOAD_ENG_ONLINE ;
+		public const uint	SSAPI_COMMAND_LOAD_OFFLINE				= SsConst.CMND_CODE_LOAD_ENG_OFFLINE ;
+		public const uint	SSAPI_COMMAND_SAVE_ONLINE_CONFIG		= SsConst.CMND_CODE_SAVE_ENG ;
+		public const uint	SSAPI_COMMAND_START_TRACE				= SsConst.CMND_CODE_START_TRACE ;
+		public const uint	SSAPI_COMMAND_STOP_TRACE				= SsConst.CMND_CODE_STOP_TRACE ;
+		public const uint	SSAPI_COMMAND_COLLECT_TRACE				= SsConst.CMND_CODE_COLLECT_TRACE ;
+		public const uint	SSAPI_COMMAND_COLLECT_IOSTATS			= SsConst.CMND_CODE_GET_DEV_IOSTATS ;
+		public const uint	SSAPI_COMMAND_ENABLE_SINGLE_IOGEN		= SsConst.CMND_CODE_FAST_COMMIT_ENABLE_IOGEN ;
+		public const uint	SSAPI_COMMAND_DISABLE_SINGLE_IOGEN		= SsConst.CMND_CODE_FAST_COMMIT_DISABLE_IOGEN ;
+		public const uint	SSAPI_COMMAND_HOST_ASSIGN_NEWLUN		= SsConst.CMND_CODE_FAST_COMMIT_ASSIGN_NEW_DEV ;
+		public const uint	SSAPI_COMMAND_HOST_SCAN_SCSI			= SsConst.CMND_CODE_FAST_COMMIT_SCAN_SDEV ;
+		public const uint	SSAPI_COMMAND_LU_ADD_NEWLUN				= SsConst.CMND_CODE_FAST_COMMIT_LU_ADD_NEW_LUN ;
+		public const uint	SSAPI_COMMAND_TGTLUN_ATTR_CHANGE		= SsConst.CMND_CODE_FAST_COMMIT_LU_CHANGE_ATTR ;
+		public const uint	SSAPI_COMMAND_HOSTS_ADDNEWCLIENT		= SsConst.CMND_CODE_FAST_COMMIT_TGT_ADD_NEW_CLIENT ;
+		public const uint	SSAPI_COMMAND_HOST_ADDNEWPORT			= SsConst.CMND_CODE_FAST_COMMIT_CLIENT_ADD_PORT ;
+		public const uint	SSAPI_COMMAND_IOGEN_ADDNEW				= SsConst.CMND_CODE_FAST_COMMIT_HOST_ADD_NEW_IOGEN ;
+		public const uint	SSAPI_COMMAND_IOGEN_ATTR_CHANGES		= SsConst.CMND_CODE_FAST_COMMIT_IOGEN_CHANGE_ATTR ;
+		public const uint	SSAPI_COMMAND_HOST_CHANGEQDEPTH			= SsConst.CMND_CODE_FAST_COMMIT_HOST_CHANGE_QDEPTH ;
+		public const uint	SSAPI_COMMAND_GET_SNS					= SsConst.CMND_CODE_GET_SNS ;
+		public const uint	SSAPI_COMMAND_LOAD_SAVE_TRACE_PORT		= SsConst.CMND_CODE_LOAD_SAVE_TRACE_PORT_SELECTION ;
+		public const uint	SSAPI_COMMAND_LOAD_BACKUP_CONFIG_LIST	= SsConst.CMND_CODE_BAKCONF_LOAD_LIST ;
+		public const uint	SSAPI_COMMAND_USE_BACKUP_CONFIG			= SsConst.CMND_CODE_BAKCONF_USE_IT ;
+		public const uint	SSAPI_COMMAND_SAVE_BACKUP_CONFIG		= SsConst.CMND_CODE_BAKCONF_SAVE_IT ;
+
+		public enum SsPacketTypes : uint
+		{
+			ENG_LOAD_BACKUP_CONFIG_LIST		= SsConst.CMND_CODE_BAKCONF_LOAD_LIST,
+			ENG_USE_SELECTED_BACKUP_CONFIG	= SsConst.CMND_CODE_BAKCONF_USE_IT,
+			ENG_SAVE_BACKUP_CONFIG			= SsConst.CMND_CODE_BAKCONF_SAVE_IT
+		}
+
+		public enum SsFlagTypes : uint
+		{
+			REQUEST = SsConst.FLAGS_REQUEST
+		}
+
+		public enum SsStatusTypes : uint
+		{
+			SUCCESS = SsConst.STATUS_GOOD
+		}
 		
 		// Variables for individual command buffer
 		public byte[]	m_xmitBuff ;

@@ -11,6 +11,10 @@ namespace SimSANs_v4_Common
 	/// </summary>
 	public class SsSession 
 	{
+		public const uint	SIGNATURE			= SsConst.SS_SESS_SIG ;
+		public const uint	SIGNATURE_ACK		= SsConst.SS_SESS_ACK_SIG ;
+		public const int	SS_SESSION_FIX_SIZE	= SsConst.SIZE_SESS_HDR ;
+
 		public uint		m_signature = 0x5185A004 ;
 		public uint		m_sessId ;
 		public uint		m_cmndCnt ;

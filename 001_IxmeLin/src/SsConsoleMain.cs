@@ -1,0 +1,61 @@
+using System;
+using System.Windows.Forms;
+using System.Diagnostics;
+
+using SimSANs_v4_Common;
+
+namespace IxmeLin
+{
+    static class SsConsoleMain
+    {
+        [STAThread]
+        static void Main()
+        {
+            try
+            {
+                string currProcName = Process.GetCurrentProcess().ProcessName;
+                Process currProc = Process.GetCurrentProcess();
+                String currProgName = currProc.Modules[0].FileName;
+
+                Process[] processes = Process.GetProcessesByName(currProcName);
+                int cntNumOfInst = 0;
+                foreach (Process aProcess in processes)
+                {
+                    String aProgName = aProcess.Modules[0].FileName;
+                    if (aProgName == currProgName)
+                    {
+                        cntNumOfInst++;
+                    }
+                }
+
+                if (cntNumOfInst >= 2)
+                {
+                    MessageBox.Show("An instance of program [" + currProgName +
+                                      "] is already running!",
+                                        "Error Starting " + currProcName,
+                                            MessageBoxButtons.OK,
+                                                MessageBoxIcon.Error);
+                    return;
+                }
+
+                //
+                // The agent server nodes and the engine control panels update tree nodes and
+                // panel controls from their socket threads.
+                //
+                Control.CheckForIllegalCrossThreadCalls = false;
+
+                //
+                // Otherwise we can go ahead and create the application
+                // objects and run the message loop.
+                //
+                Application.EnableVisualStyles();
+                Application.SetCompatibleTextRenderingDefault(false);
+                Application.Run(new SsConsoleMainWindow());
+            }
+            catch (Exception err)
+            {
+                MessageBox.Show(err.TargetSite.Name + " : " + err.Message);
+            }
+        }
+    }
+}
