@@ -468,6 +468,42 @@ namespace IxmeLin
             }
         }
 
+        private delegate void _ssSetEngNodeTextCallback(SsEngineNode engNode, uint engineState, String owner);
+
+        private void _ssSetEngNodeText(SsEngineNode engNode, uint engineState, String owner)
+        {
+            MethodBase m = MethodInfo.GetCurrentMethod();
+            String m_cName = "(" + m.Name + ") >> ";
+            try
+            {
+                engNode.Text =
+                    String.Format("{0,-8:X}", engNode.m_engineId) +
+                    ((engineState == SsPacket.SS_ENGINE_OFFLINE) ? "OFFLINE   " : 
+                    "ONLINE    ") +
+                    String.Format("{0,-32:D}", "OWNER("+ engNode.m_owner +")") +
+                    engNode.m_engName;
+
+                if ((engineState == SsPacket.SS_ENGINE_RUNNING) || 
+                    (engineState == SsPacket.SS_ENGINE_PAUSED))
+                {
+                    engNode.ForeColor = System.Drawing.Color.Green;
+                    String aOwner = m_socketSession.LocalEndPoint.ToString();
+                    if (owner == aOwner)
+                    {
+                        engNode.ForeColor = System.Drawing.Color.Blue;
+                    }
+                }
+                else if (engineState == SsPacket.SS_ENGINE_OFFLINE)
+                {
+                    engNode.ForeColor = System.Drawing.Color.Black;
+                }
+            }
+            catch (Exception e)
+            {
+                m_mainWindow.m_writeLog(m_cName + e.Message, 0);
+            }
+        }
+
         private void _ssUpdateEngineNode(
             String owner,
             String phyPath,
@@ -512,44 +548,13 @@ namespace IxmeLin
                 }
 
                 // the tree view is only written on its own thread
-                MethodInvoker ssSetEngNodeText = delegate
-                {
-                try
-                {
-                engNode.Text =
-                    String.Format("{0,-8:X}", engNode.m_engineId) +
-                    ((engineState == SsPacket.SS_ENGINE_OFFLINE) ? "OFFLINE   " : 
-                    "ONLINE    ") +
-                    String.Format("{0,-32:D}", "OWNER("+ engNode.m_owner +")") +
-                    engNode.m_engName;
-
-                if ((engineState == SsPacket.SS_ENGINE_RUNNING) || 
-                    (engineState == SsPacket.SS_ENGINE_PAUSED))
-                {
-                    engNode.ForeColor = System.Drawing.Color.Green;
-                    String aOwner = m_socketSession.LocalEndPoint.ToString();
-                    if (owner == aOwner)
-                    {
-                        engNode.ForeColor = System.Drawing.Color.Blue;
-                    }
-                }
-                else if (engineState == SsPacket.SS_ENGINE_OFFLINE)
-                {
-                    engNode.ForeColor = System.Drawing.Color.Black;
-                }
-                }
-                catch (Exception ee)
-                {
-                    m_mainWindow.m_writeLog(m_cName + ee.Message, 0);
-                }
-                };
                 if ((this.TreeView != null) && this.TreeView.InvokeRequired)
                 {
-                    this.TreeView.BeginInvoke(ssSetEngNodeText);
+                    this.TreeView.BeginInvoke(new _ssSetEngNodeTextCallback(_ssSetEngNodeText), new object[] { engNode, engineState, owner });
                 }
                 else
                 {
-                    ssSetEngNodeText();
+                    _ssSetEngNodeText(engNode, engineState, owner);
                 }
                 engNode.m_ecpAccessLock.WaitOne();
                 res = true;
