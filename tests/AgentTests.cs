@@ -26,17 +26,18 @@ namespace SimSANs.Tests
         public void AgentListsSampleEngineAndOpensAndClosesItsPort()
         {
             string runDir = UiHost<SsAgentMainWindow>.NewAgentFolder();
+            int port = UiHost<SsAgentMainWindow>.FreePort();
             using (UiHost<SsAgentMainWindow> agent = StartAgent(runDir))
             {
                 string[] engines = agent.Call(() => agent.Window.ssGetEngineNodeList().Nodes.Cast<SsClientNode>().Select(n => n.m_engName).ToArray());
                 Assert.Equal(new[] { "Eng1" }, engines);
                 Assert.Contains("|Eng1|4|", File.ReadAllText(Path.Combine(runDir, "EndNodeList")));
 
-                agent.Do(() => ((TextBox)agent.Field("textBoxServerPort")).Text = "10128");
+                agent.Do(() => ((TextBox)agent.Field("textBoxServerPort")).Text = port.ToString());
                 agent.Click("buttonStartListen");
-                Assert.True(CanConnect(10128));
+                Assert.True(CanConnect(port));
                 agent.Click("buttonStopListen");
-                Assert.False(CanConnect(10128));
+                Assert.False(CanConnect(port));
             }
         }
     }

@@ -9,9 +9,11 @@ namespace SimSANs.Tests
 {
     public class ConsoleTests
     {
-        public static UiHost<SsConsoleMainWindow> StartConsole(int agentPort)
+        // a second console in the same test process stands for one started from another folder
+        public static UiHost<SsConsoleMainWindow> StartConsole(int agentPort, string phyPath = null)
         {
             UiHost<SsConsoleMainWindow> console = new UiHost<SsConsoleMainWindow>(() => new SsConsoleMainWindow());
+            if (phyPath != null) { console.Do(() => Rig.Set(console.Window, "m_consolePhyPath", phyPath)); }
             console.Do(() => ((TextBox)console.Field("textBoxAgentPort")).Text = agentPort.ToString());
             console.Click("buttonConnect");
             return console;
@@ -28,8 +30,9 @@ namespace SimSANs.Tests
         public void ConsoleLogsInToTheAgentAndListsItsEngine()
         {
             string runDir = UiHost<SsAgentMainWindow>.NewAgentFolder();
-            using (UiHost<SsAgentMainWindow> agent = EngineStandInTests.StartListeningAgent(runDir, 10130))
-            using (UiHost<SsConsoleMainWindow> console = StartConsole(10130))
+            int port = UiHost<SsAgentMainWindow>.FreePort();
+            using (UiHost<SsAgentMainWindow> agent = EngineStandInTests.StartListeningAgent(runDir, port))
+            using (UiHost<SsConsoleMainWindow> console = StartConsole(port))
             {
                 Assert.True(UiHost<SsAgentMainWindow>.WaitFor(() => Engines(console).Length == 1));
                 SsEngineNode eng = Engines(console)[0];

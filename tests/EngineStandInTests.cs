@@ -32,10 +32,11 @@ namespace SimSANs.Tests
         public void EngineLogsInAsTheSampleEnginesNode()
         {
             string runDir = UiHost<SsAgentMainWindow>.NewAgentFolder();
-            using (UiHost<SsAgentMainWindow> agent = StartListeningAgent(runDir, 10129))
+            int port = UiHost<SsAgentMainWindow>.FreePort();
+            using (UiHost<SsAgentMainWindow> agent = StartListeningAgent(runDir, port))
             {
                 uint sampleId = agent.Call(() => agent.Window.ssGetEngineNodeList().Nodes.Cast<SsClientNode>().Single().m_clientId);
-                Process engine = LaunchEngine(runDir, 10129);
+                Process engine = LaunchEngine(runDir, port);
                 try
                 {
                     Func<SsClientNode[]> engines = () => agent.Call(() => agent.Window.ssGetEngineNodeList().Nodes.Cast<SsClientNode>().ToArray());

@@ -13,7 +13,6 @@ namespace SimSANs.Tests
     public sealed class UiHost<T> : IDisposable where T : Form
     {
         public T Window;
-        private Thread m_thread;
 
         public static string RepoRoot()
         {
@@ -34,6 +33,16 @@ namespace SimSANs.Tests
             return runDir;
         }
 
+        // a TCP port nothing listens on, so that test runs side by side do not meet
+        public static int FreePort()
+        {
+            System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
         public static void CopyDir(string src, string dst)
         {
             Directory.CreateDirectory(dst);
@@ -41,24 +50,40 @@ namespace SimSANs.Tests
             foreach (string d in Directory.GetDirectories(src)) { CopyDir(d, Path.Combine(dst, Path.GetFileName(d))); }
         }
 
+        // All windows share one UI thread, as the forms of one program do: mono's drawing library
+        // must not be entered from two threads at once.
+        private static Control s_ui;
+
+        private static Control Ui()
+        {
+            lock (typeof(UiHost<Form>))
+            {
+                if (s_ui == null)
+                {
+                    ManualResetEvent ready = new ManualResetEvent(false);
+                    Thread t = new Thread(() =>
+                    {
+                        s_ui = new Control();
+                        s_ui.CreateControl();
+                        ready.Set();
+                        Application.Run(new ApplicationContext());
+                    });
+                    t.SetApartmentState(ApartmentState.STA);
+                    t.IsBackground = true;
+                    t.Start();
+                    ready.WaitOne();
+                }
+                return s_ui;
+            }
+        }
+
         public UiHost(Func<T> create)
         {
-            ManualResetEvent shown = new ManualResetEvent(false);
-            Exception err = null;
-            m_thread = new Thread(() =>
+            UiHost<Form>.Ui().Invoke(new Action(() =>
             {
-                try
-                {
-                    Window = create();
-                    Window.Shown += (s, e) => shown.Set();
-                    Application.Run(Window);
-                }
-                catch (Exception e) { err = e; shown.Set(); }
-            });
-            m_thread.SetApartmentState(ApartmentState.STA);
-            m_thread.IsBackground = true;
-            m_thread.Start();
-            if (!shown.WaitOne(30000) || err != null) { throw new Exception("window did not start", err); }
+                Window = create();
+                Window.Show();
+            }));
         }
 
         public R Call<R>(Func<R> f) { return (R)Window.Invoke(f); }
@@ -89,7 +114,6 @@ namespace SimSANs.Tests
         public void Dispose()
         {
             try { Do(() => Window.Close()); } catch (Exception) { }
-            m_thread.Join(5000);
         }
     }
 }

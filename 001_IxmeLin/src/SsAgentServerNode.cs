@@ -97,6 +97,9 @@ namespace IxmeLin
             }
         }
 
+        private delegate void _ssNotifyCmndCompleteCallback(SsPacket cmnd, String reasonStr);
+        private delegate void _ssNotifyDataCmndCompleteCallback(SsPacket cmnd, byte[] buff, int offset, int maxLen, String reasonStr);
+
         private void _ssNotifyEngCtrlCmndReturn(
             SsPacket cmnd,
             String reasonStr,
@@ -111,9 +114,10 @@ namespace IxmeLin
                 engAccLk = true;
                 if (engNode.m_engCtrlPanel != null)
                 {
-                    engNode.m_engCtrlPanel.ssNotifyCmndComplete(
-                        cmnd,
-                        reasonStr);
+                    // the panel's controls are only touched on the panel's own thread
+                    engNode.m_engCtrlPanel.BeginInvoke(
+                        new _ssNotifyCmndCompleteCallback(engNode.m_engCtrlPanel.ssNotifyCmndComplete),
+                        new object[] { cmnd, reasonStr });
                 }
                 engNode.m_ecpAccessLock.ReleaseMutex();
                 engAccLk = false;
@@ -145,12 +149,9 @@ namespace IxmeLin
                 engAccLk = true;
                 if (engNode.m_engCtrlPanel != null)
                 {
-                    engNode.m_engCtrlPanel.ssNotifyDataCmndComplete(
-                        cmnd,
-                        buff,
-                        offset,
-                        maxLen,
-                        reasonStr);
+                    engNode.m_engCtrlPanel.BeginInvoke(
+                        new _ssNotifyDataCmndCompleteCallback(engNode.m_engCtrlPanel.ssNotifyDataCmndComplete),
+                        new object[] { cmnd, buff, offset, maxLen, reasonStr });
                 }
                 engNode.m_ecpAccessLock.ReleaseMutex();
                 engAccLk = false;
@@ -560,7 +561,7 @@ namespace IxmeLin
                 res = true;
                 if (engNode.m_engCtrlPanel != null)
                 {
-                    engNode.m_engCtrlPanel.ssNotifyEngineStateChange();
+                    engNode.m_engCtrlPanel.BeginInvoke(new MethodInvoker(engNode.m_engCtrlPanel.ssNotifyEngineStateChange));
                 }
                 engNode.m_ecpAccessLock.ReleaseMutex();
                 res = false;

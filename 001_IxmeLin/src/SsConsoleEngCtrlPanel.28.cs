@@ -1007,5 +1007,194 @@ namespace IxmeLin
 
             return inPack;
         }
+
+        /// <summary>
+        /// Builds an unlock request (command 4, request type 2) for the engine and this console.
+        /// </summary>
+        private SsPacket ssBuildUnlockEngPacket(SsEngineNode engNode, SsAgentServerNode servNode)
+        {
+            System.Reflection.MethodBase mb = System.Reflection.MethodInfo.GetCurrentMethod();
+            String mbStr = "(SsConsoleEngCtrlPanel." + mb.Name + ") >> ";
+
+            SsPacket inPack = null;
+
+            try
+            {
+                uint cmndId = servNode.m_sessCtrl.m_getNextCmndId();
+                SsCmndUnlockEngine unlockEng = new SsCmndUnlockEngine(engNode.m_engineId, servNode.m_localConsoleClientId);
+
+                inPack = new SsPacket(cmndId,
+                           SsPacket.SSAPI_COMMAND_UNLOCK,
+                           1,
+                           2,
+                           servNode.m_localConsoleClientId,
+                           engNode.m_engineId,
+                           15,
+                           1);
+                int currOffset = 168;
+                int maxLeftLen = inPack.m_xmitBuff.Length - currOffset;
+                int ccmndLen = unlockEng.m_setDataIntoBuff(ref inPack.m_xmitBuff, ref currOffset, ref maxLeftLen);
+
+                inPack.m_payloadLen = (uint)ccmndLen;
+                inPack.m_xmitBuffLen += ccmndLen;
+                inPack.m_setDataIntoBuff();
+            }
+            catch (Exception e)
+            {
+                throw new System.Exception(mbStr + e.Message);
+            }
+
+            return inPack;
+        }
+
+        /// <summary>
+        /// Builds a run, pause or stop request (command 5, 6 or 7, request type 2) for the engine.
+        /// </summary>
+        private SsPacket ssBuildStartStopEngPacket(SsEngineNode engNode, SsAgentServerNode servNode, uint cmnd)
+        {
+            System.Reflection.MethodBase mb = System.Reflection.MethodInfo.GetCurrentMethod();
+            String mbStr = "(SsConsoleEngCtrlPanel." + mb.Name + ") >> ";
+
+            SsPacket inPack = null;
+
+            try
+            {
+                uint cmndId = servNode.m_sessCtrl.m_getNextCmndId();
+                SsCmndStartStopEngine startStopEng = new SsCmndStartStopEngine(engNode.m_engineId);
+
+                inPack = new SsPacket(cmndId,
+                           cmnd,
+                           1,
+                           2,
+                           servNode.m_localConsoleClientId,
+                           engNode.m_engineId,
+                           15,
+                           1);
+                int currOffset = 168;
+                int maxLeftLen = inPack.m_xmitBuff.Length - currOffset;
+                int ccmndLen = startStopEng.m_setDataIntoBuff(ref inPack.m_xmitBuff, ref currOffset, ref maxLeftLen);
+
+                inPack.m_payloadLen = (uint)ccmndLen;
+                inPack.m_xmitBuffLen += ccmndLen;
+                inPack.m_setDataIntoBuff();
+            }
+            catch (Exception e)
+            {
+                throw new System.Exception(mbStr + e.Message);
+            }
+
+            return inPack;
+        }
+
+        /// <summary>
+        /// Sends one lock, unlock, run, pause or stop request; its reply comes back through
+        /// ssNotifyCmndComplete to the matching _ssCompleteEng handler. Returns false when nothing
+        /// was sent.
+        /// </summary>
+        private bool _ssSendEngCtrlRequest(uint cmnd)
+        {
+            System.Reflection.MethodBase mb = System.Reflection.MethodInfo.GetCurrentMethod();
+            String mbStr = "(SsConsoleEngCtrlPanel." + mb.Name + ") >> ";
+
+            bool cmndQLock = false;
+
+            try
+            {
+                if (this.m_isLockPending || this.m_isUnlockPending || this.m_isRunPending ||
+                    this.m_isPausePending || this.m_isStopPending)
+                {
+                    throw new System.Exception("Engine control request in progress");
+                }
+
+                if (this.m_engNode == null)
+                {
+                    throw new System.Exception("Engine node is null");
+                }
+
+                if (this.m_engNode.m_servNode == null)
+                {
+                    throw new System.Exception("Server node is null");
+                }
+
+                if (this.m_engNode.m_servNode.m_socketSession.Connected == false || this.m_engNode.m_servNode.m_isConnected == false)
+                {
+                    throw new System.Exception("Server is not connected");
+                }
+
+                SsPacket pkt = null;
+                if (cmnd == SsPacket.SSAPI_COMMAND_LOCK)
+                {
+                    pkt = this.ssBuildLockEngPacket(this.m_engNode, this.m_engNode.m_servNode);
+                }
+                else if (cmnd == SsPacket.SSAPI_COMMAND_UNLOCK)
+                {
+                    pkt = this.ssBuildUnlockEngPacket(this.m_engNode, this.m_engNode.m_servNode);
+                }
+                else
+                {
+                    pkt = this.ssBuildStartStopEngPacket(this.m_engNode, this.m_engNode.m_servNode, cmnd);
+                }
+                cmndQLock = this.m_engNode.m_servNode.m_sessCtrl.m_acquireCmndQueueAccessLock();
+                this.m_engNode.m_servNode.m_sessCtrl.m_startNewCmnd(pkt, this.m_engNode.m_servNode.m_socketSession);
+                this.m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(cmndQLock);
+                return true;
+            }
+            catch (Exception ee)
+            {
+                if (this.m_engNode != null && this.m_engNode.m_servNode != null)
+                {
+                    this.m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(cmndQLock);
+                }
+
+                this.m_writeLog(mbStr + ee.Message, 0);
+                MessageBox.Show(ee.Message);
+                return false;
+            }
+        }
+
+        private void button_ECP_Lock_Click(object sender, System.EventArgs e)
+        {
+            if (this._ssSendEngCtrlRequest(SsPacket.SSAPI_COMMAND_LOCK))
+            {
+                this.m_isLockPending = true;
+                this._ssEnableButtonLock(false);
+            }
+        }
+
+        private void button_ECP_Unlock_Click(object sender, System.EventArgs e)
+        {
+            if (this._ssSendEngCtrlRequest(SsPacket.SSAPI_COMMAND_UNLOCK))
+            {
+                this.m_isUnlockPending = true;
+                this._ssEnableButtonUnock(false);
+            }
+        }
+
+        private void button_ECP_Run_Click(object sender, System.EventArgs e)
+        {
+            if (this._ssSendEngCtrlRequest(SsPacket.SSAPI_COMMAND_RUN))
+            {
+                this.m_isRunPending = true;
+                this._ssEnableButtonRun(false);
+            }
+        }
+
+        private void button_ECP_Pause_Click(object sender, System.EventArgs e)
+        {
+            if (this._ssSendEngCtrlRequest(SsPacket.SSAPI_COMMAND_PAUSE))
+            {
+                this.m_isPausePending = true;
+                this._ssEnableButtonPause(false);
+            }
+        }
+
+        private void button_ECP_Stop_Click(object sender, System.EventArgs e)
+        {
+            if (this._ssSendEngCtrlRequest(SsPacket.SSAPI_COMMAND_STOP))
+            {
+                this.m_isStopPending = true;
+                this._ssEnableButtonStop(false);
+            }
+        }
     }
 }

@@ -499,6 +499,7 @@ namespace IxmeLin
             this.button_ECP_Lock.TabIndex = 7;
             this.button_ECP_Lock.Text = "Lock Engine";
             this.button_ECP_Lock.UseVisualStyleBackColor = false;
+            this.button_ECP_Lock.Click += new System.EventHandler(this.button_ECP_Lock_Click);
             // 
             // button_ECP_Unlock
             // 
@@ -509,6 +510,7 @@ namespace IxmeLin
             this.button_ECP_Unlock.TabIndex = 8;
             this.button_ECP_Unlock.Text = "Unlock Engine";
             this.button_ECP_Unlock.UseVisualStyleBackColor = false;
+            this.button_ECP_Unlock.Click += new System.EventHandler(this.button_ECP_Unlock_Click);
             // 
             // button_ECP_Load
             // 
@@ -530,6 +532,7 @@ namespace IxmeLin
             this.button_ECP_Run.TabIndex = 10;
             this.button_ECP_Run.Text = "Run Engine";
             this.button_ECP_Run.UseVisualStyleBackColor = false;
+            this.button_ECP_Run.Click += new System.EventHandler(this.button_ECP_Run_Click);
             // 
             // button_ECP_Pause
             // 
@@ -540,6 +543,7 @@ namespace IxmeLin
             this.button_ECP_Pause.TabIndex = 11;
             this.button_ECP_Pause.Text = "Pause Engine";
             this.button_ECP_Pause.UseVisualStyleBackColor = false;
+            this.button_ECP_Pause.Click += new System.EventHandler(this.button_ECP_Pause_Click);
             // 
             // button_ECP_Stop
             // 
@@ -550,6 +554,7 @@ namespace IxmeLin
             this.button_ECP_Stop.TabIndex = 12;
             this.button_ECP_Stop.Text = "Stop Engine";
             this.button_ECP_Stop.UseVisualStyleBackColor = false;
+            this.button_ECP_Stop.Click += new System.EventHandler(this.button_ECP_Stop_Click);
             // 
             // button_ECP_checkPending
             // 
