@@ -122,15 +122,21 @@ namespace IxmeLin
 
             try
             {
+                // A removed VSAN counts as one change, even if it had no ports.
+                if (vsanData.m_vsanDb.Count != m_vsanDataCopy.m_vsanDb.Count)
+                {
+                    changes += 1;
+                }
+
                 for (int i = 0; i < vsanData.m_numVsans; i++)
                 {
                     SsVsan newVsan = (SsVsan)vsanData.m_vsanDb[i];
 
                     SsVsan vsan = vsanCommon_getVsanByVsanId(m_vsanDataCopy, (int)newVsan.m_vsanId);
-                    if (vsan == null)
+                    if (vsan == null || vsan.m_isDisabled != newVsan.m_isDisabled)
                     {
-                        // A VSAN missing from the original copy counts as one change, even if it
-                        // has no switches.
+                        // A VSAN missing from the original copy, or enabled or disabled since,
+                        // counts as one change, even if it has no switches.
                         changes += 1;
                     }
 

@@ -18,6 +18,8 @@ namespace IxmeLin
         /// </summary>
         private void treeView_zone_zoneSetList_KeyUp(object sender, KeyEventArgs e)
         {
+            if (treeView_zone_zoneSetList.SelectedNode == null) return;
+
             // restore the preivously highlighted zone member
             if (prevSelectedZoneNode != null)
             {

@@ -16,6 +16,9 @@ namespace IxmeLin
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
+            System.Windows.Forms.TreeNode treeNode1 = new System.Windows.Forms.TreeNode("Default Zone");
+            System.Windows.Forms.TreeNode treeNode2 = new System.Windows.Forms.TreeNode("Default Zone Set", new System.Windows.Forms.TreeNode[] {
+            treeNode1});
             this.tabControlEngCtrlPanel = new System.Windows.Forms.TabControl();
             this.tabPage_ECP = new System.Windows.Forms.TabPage();
             this.groupBox_ECP_engState = new System.Windows.Forms.GroupBox();
@@ -2100,6 +2103,12 @@ namespace IxmeLin
             this.treeView_zone_zoneSetList.Font = new System.Drawing.Font("Courier New", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.treeView_zone_zoneSetList.Location = new System.Drawing.Point(8, 20);
             this.treeView_zone_zoneSetList.Name = "treeView_zone_zoneSetList";
+            treeNode1.Name = "node_zone_defaultZone";
+            treeNode1.Text = "Default Zone";
+            treeNode2.Name = "node_zone_defaultZoneSet";
+            treeNode2.Text = "Default Zone Set";
+            this.treeView_zone_zoneSetList.Nodes.AddRange(new System.Windows.Forms.TreeNode[] {
+            treeNode2});
             this.treeView_zone_zoneSetList.Size = new System.Drawing.Size(564, 728);
             this.treeView_zone_zoneSetList.TabIndex = 168;
             this.treeView_zone_zoneSetList.KeyUp += new System.Windows.Forms.KeyEventHandler(this.treeView_zone_zoneSetList_KeyUp);
