@@ -541,10 +541,11 @@ namespace IxmeLin
     /// </summary>
     private void treeView_sanSw_swList_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
     {
-      // Clicking the already selected node does nothing, which keeps its highlight and avoids
-      // re-running the selection logic.
-      if (treeView_sanSw_swList.SelectedNode != null)
-        if (treeView_sanSw_swList.SelectedNode == e.Node)
+      // Clicking the already highlighted node does nothing, which keeps its highlight and avoids
+      // re-running the selection logic. The tree itself selects its first node when it takes the
+      // focus, so its SelectedNode does not tell whether the click was handled.
+      if (prevSelectedSanSwNode != null)
+        if (prevSelectedSanSwNode == e.Node)
           return; 
 
       //clear existing selections

@@ -106,12 +106,13 @@ namespace IxmeLin
 
         /// <summary>
         /// Draws from [0x010100, 0xEFEF00); the upper bound is exclusive. The caller clears the low
-        /// 12 bits.
+        /// 12 bits. One generator serves every draw: generators created in the same clock tick
+        /// repeat each other's numbers, and a retry after a duplicate would draw it again.
         /// </summary>
+        private System.Random m_sanSwAddrBaseRand = new System.Random();
         private int sanSwCommon_genNewAddrBase()
         {
-            System.Random randNum = new System.Random();
-            int newNum = randNum.Next(0x010100, 0xEFEF00);
+            int newNum = m_sanSwAddrBaseRand.Next(0x010100, 0xEFEF00);
             return newNum;
         }
 

@@ -795,7 +795,7 @@ namespace IxmeLin
                             SsSanSw newsw = (SsSanSw)sw.Clone();
                             if (swIdx > delSwId)
                             {
-                                newsw.m_swIdx = (uint)(swIdx - 1);
+                                sanSwConfig_setSwIdx(newsw, swIdx - 1);
                             }
                             newSwFabric.m_switches.Add(newsw);
                         }
@@ -821,6 +821,193 @@ namespace IxmeLin
                 MessageBox.Show("ERROR: Unable to delete switch (" + exc.Message + ")");
             }
 
+        }
+
+        /// <summary>
+        /// Gives a switch a new index and its ports the matrix ids of that index, which the saved
+        /// links name.
+        /// </summary>
+        private void sanSwConfig_setSwIdx(SsSanSw sw, int swIdx)
+        {
+            sw.m_swIdx = (uint)swIdx;
+            foreach (SsSanSwMod lc in sw.m_mods)
+            {
+                foreach (SsSanSwModPort port in lc.m_ports)
+                {
+                    port.m_mxId = (uint)SsConst.ssGetMxIdByIdxAndType(SsConst.ENTITY_TYPE_SW, swIdx, (int)lc.m_modIdx, (int)port.m_portIdx);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Appends cloneCnt copies of the selected switch with new indexes, aliases and address
+        /// bases. The copies keep the line cards and port settings but no cables.
+        /// </summary>
+        private void button_sanSw_cloneSw_Click(object sender, EventArgs e)
+        {
+            if (!sanSwConfig_sanityCheckForOfflineOp("clone switch", sender, e))
+            {
+                return;
+            }
+            MethodBase currentMethod = System.Reflection.MethodInfo.GetCurrentMethod();
+            string methodHeader = "(" + currentMethod.Name + ") >> ";
+            bool lockByMe = false;
+
+            try
+            {
+                m_sanSwAccessLock.WaitOne();
+                lockByMe = true;
+                {
+                    if (m_engState != 0)
+                    {
+                        throw new Exception("Unable to clone switch for online engine. Please stop engine from [Engine Control] tab first!");
+                    }
+                    if (textBox_sanSw_cloneCnt.Text == "")
+                    {
+                        throw new Exception("Please input Clone Count.");
+                    }
+                    if (treeView_sanSw_swList.SelectedNode == null)
+                    {
+                        throw new Exception("Please select a switch from Switch List");
+                    }
+                    SsSanSwNode swNode = (SsSanSwNode)treeView_sanSw_swList.SelectedNode;
+                    if (swNode.m_nodeType != 1)
+                    {
+                        throw new Exception("Please selecte a switch node from Switch List");
+                    }
+                    int cloneCnt = Convert.ToInt32(textBox_sanSw_cloneCnt.Text);
+                    if (cloneCnt <= 0)
+                    {
+                        throw new Exception("Invalid clone count value (" + cloneCnt + ")");
+                    }
+                    int swCnt = m_sanSwData.m_switches.Count;
+                    if (swCnt >= SsConst.MAX_SWITCH_CNT)
+                    {
+                        throw new Exception("Switch count (" + SsConst.MAX_SWITCH_CNT + ") limit reached");
+                    }
+                    if ((swCnt + cloneCnt) > SsConst.MAX_SWITCH_CNT)
+                    {
+                        throw new Exception("Switch clone count cannot exceed " + (SsConst.MAX_SWITCH_CNT - swCnt));
+                    }
+
+                    m_sanSwUndoDataCopy = (SsSanFabric)m_sanSwData.Clone();
+                    SsSanSw sw = (SsSanSw)m_sanSwData.m_switches[swNode.m_sanSwIdx];
+                    if (swNode.m_sanSwIdx != (int)sw.m_swIdx)
+                    {
+                        throw new Exception("Mismatch switch index (" + sw.m_swIdx + "," + swNode.m_sanSwIdx + ")");
+                    }
+
+                    for (int i = 0; i < cloneCnt; i++)
+                    {
+                        SsSanSw newSw = (SsSanSw)sw.Clone();
+                        sanSwConfig_setSwIdx(newSw, m_sanSwData.m_switches.Count);
+                        newSw.m_szAlias = "SWITCH[" + newSw.m_swIdx + "]";
+                        newSw.m_aliasLen = (uint)(newSw.m_szAlias.Length > 64 ? 64 : newSw.m_szAlias.Length);
+                        Array.Copy(SsConst.ssStringToByteArray(newSw.m_szAlias), newSw.m_alias, newSw.m_aliasLen);
+
+                        // The address base takes WWN bytes 5..7 and MAC bytes 3..5; the vendor
+                        // bytes stay those of the source switch.
+                        newSw.m_addrBase = sanSwCommon_assignNewAddrBase();
+                        newSw.m_swWwn[5] = newSw.m_swMac[3] = (byte)(newSw.m_addrBase >> 16);
+                        newSw.m_swWwn[6] = newSw.m_swMac[4] = (byte)(newSw.m_addrBase >> 8);
+                        newSw.m_swWwn[7] = newSw.m_swMac[5] = (byte)newSw.m_addrBase;
+                        newSw.m_szSwWwn = SsConst.ssWwnToString(newSw.m_swWwn);
+                        newSw.m_szSwMac = SsConst.ssMacToString(newSw.m_swMac);
+
+                        foreach (SsSanSwMod lc in newSw.m_mods)
+                        {
+                            foreach (SsSanSwModPort port in lc.m_ports)
+                            {
+                                // Reset peer port info and cable presence
+                                port.m_adjLocEntityIdx = uint.MaxValue;
+                                port.m_adjLocModuleIdx = uint.MaxValue;
+                                port.m_adjLocPortIdx = uint.MaxValue;
+                                port.m_adjMxId = uint.MaxValue;
+                                port.m_adjType = 0;
+                                port.m_cablePushed = 0;
+
+                                // Port WWN bytes 5..6 and the MAC bytes above the port number
+                                // follow the new address base, as in sanSwConfig_addDefaultLcPort
+                                port.m_fxWwn[5] = newSw.m_swWwn[5];
+                                port.m_fxWwn[6] = newSw.m_swWwn[6];
+                                port.m_fxMac[3] = newSw.m_swMac[3];
+                                port.m_fxMac[4] = (byte)((newSw.m_swMac[4] & 0xF0) + (port.m_fxMac[4] & 0x0F));
+                                port.m_szFxWwn = SsConst.ssWwnToString(port.m_fxWwn);
+                                port.m_szFxMac = SsConst.ssMacToString(port.m_fxMac);
+                            }
+                        }
+
+                        m_sanSwData.m_switches.Add(newSw);
+                        m_sanSwData.m_numSanSwitches = (uint)(m_sanSwData.m_switches.Count);
+                    }
+
+                    sanSwCommon_reloadCurrentData();
+                    m_outstdSaveFlags |= 8;
+                }
+                m_sanSwAccessLock.ReleaseMutex();
+                lockByMe = false;
+            }
+            catch (Exception exc)
+            {
+                if (lockByMe)
+                {
+                    m_sanSwAccessLock.ReleaseMutex();
+                }
+                MessageBox.Show("ERROR: Unable to clone switch (" + exc.Message + ")");
+            }
+        }
+
+        /// <summary>
+        /// Restores the switches as they were before the last add, clone, delete or item change.
+        /// </summary>
+        private void button_sanSw_undoSwOp_Click(object sender, EventArgs e)
+        {
+            if (!sanSwConfig_sanityCheckForOfflineOp("undo switch operation", sender, e))
+            {
+                return;
+            }
+            MethodBase currentMethod = System.Reflection.MethodInfo.GetCurrentMethod();
+            string methodHeader = "(" + currentMethod.Name + ") >> ";
+            bool lockByMe = false;
+
+            try
+            {
+                m_sanSwAccessLock.WaitOne();
+                lockByMe = true;
+
+                // Restore backup switch config
+                m_sanSwData = (SsSanFabric)m_sanSwUndoDataCopy.Clone();
+                sanSwCommon_reloadCurrentData();
+
+                m_sanSwAccessLock.ReleaseMutex();
+                lockByMe = false;
+            }
+            catch (Exception exc)
+            {
+                if (lockByMe)
+                {
+                    m_sanSwAccessLock.ReleaseMutex();
+                }
+                MessageBox.Show("ERROR: Unable to undo switch operation (" + exc.Message + ")");
+            }
+        }
+
+        private void button_sanSw_commitChanges_Click(object sender, EventArgs e)
+        {
+            ssSaveEngineConfig(8);
+        }
+
+        private void button_sanSw_cancelChanges_Click(object sender, EventArgs e)
+        {
+            // Rollback is refused while a load or save is in flight, so the data is not swapped
+            // under it.
+            if (m_isLoadPending || m_isSavePending)
+            {
+                m_writeLog("Load/Save request in progress (" + m_isLoadPending + ", " + m_isSavePending + ")", 0);
+                return;
+            }
+            m_writeLog("Rollback SAN switch changes", 0);
+            sanSwConfig_rollbackOrigSwData();
         }
     }
 }

@@ -1460,6 +1460,7 @@ namespace IxmeLin
             this.button_sanSw_cloneSw.Size = new System.Drawing.Size(102, 25);
             this.button_sanSw_cloneSw.TabIndex = 101;
             this.button_sanSw_cloneSw.Text = "Clone Switch";
+            this.button_sanSw_cloneSw.Click += new System.EventHandler(this.button_sanSw_cloneSw_Click);
             // 
             // button_sanSw_delSw
             // 
@@ -1479,6 +1480,7 @@ namespace IxmeLin
             this.button_sanSw_undoSwOp.Size = new System.Drawing.Size(168, 25);
             this.button_sanSw_undoSwOp.TabIndex = 103;
             this.button_sanSw_undoSwOp.Text = "Undo Switch Operation";
+            this.button_sanSw_undoSwOp.Click += new System.EventHandler(this.button_sanSw_undoSwOp_Click);
             // 
             // button_sanSw_powerOn
             // 
@@ -1517,6 +1519,7 @@ namespace IxmeLin
             this.button_sanSw_commitChanges.Size = new System.Drawing.Size(168, 25);
             this.button_sanSw_commitChanges.TabIndex = 107;
             this.button_sanSw_commitChanges.Text = "Commit Switch Changes";
+            this.button_sanSw_commitChanges.Click += new System.EventHandler(this.button_sanSw_commitChanges_Click);
             // 
             // button_sanSw_cancelChanges
             // 
@@ -1526,6 +1529,7 @@ namespace IxmeLin
             this.button_sanSw_cancelChanges.Size = new System.Drawing.Size(168, 25);
             this.button_sanSw_cancelChanges.TabIndex = 108;
             this.button_sanSw_cancelChanges.Text = "Cancel Switch Changes";
+            this.button_sanSw_cancelChanges.Click += new System.EventHandler(this.button_sanSw_cancelChanges_Click);
             // 
             // tabPage_vsan
             // 

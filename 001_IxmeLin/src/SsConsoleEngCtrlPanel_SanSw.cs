@@ -348,6 +348,7 @@ namespace IxmeLin
                 tNode.m_itemValue = connInfo;
                 tNode.ForeColor = System.Drawing.Color.DarkGreen;
                 tNode.Text = tNode.m_itemName + ": " + tNode.m_itemValue;
+                treeView_sanSw_portSettings.Nodes.Add(tNode);
 
                 // Adjacent Port Location
                 tNode = new SsSanSwPortNode("Adjacent Port Location", SANSW_NODE_TYPE_PORT_ADJ_LOC, swNode, null);

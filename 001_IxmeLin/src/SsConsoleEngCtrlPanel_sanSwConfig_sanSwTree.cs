@@ -520,8 +520,13 @@ namespace IxmeLin
                     {
                         SimSANs_v4_Common.SsSanSwModPort port = (SimSANs_v4_Common.SsSanSwModPort)lc.m_ports[j];
                         // Every existing port's protocol is reset to match its card's new FCoE
-                        // flag. Other port fields, such as the transceiver type, are left as they
-                        // are.
+                        // flag. A port whose card changed type also gets that type's default
+                        // transceiver, as a new port does, since the load refuses an FC
+                        // transceiver on an FCoE card and the other way round.
+                        if (port.m_protocol != lc.m_isFcoe)
+                        {
+                            port.m_sfpType = ((lc.m_isFcoe == 1) ? (UInt32)33 : (UInt32)3);
+                        }
                         port.m_protocol = (lc.m_isFcoe == 1 ? (UInt32)1 : (UInt32)0);
                     }
                 }
@@ -673,9 +678,9 @@ namespace IxmeLin
                 {
                     adjLocStr = adjLocStr.Replace("FCoE(10G Fibre)", "");
                 }
-                if (adjLocStr.Contains("FCoE(Twinax)"))
+                if (adjLocStr.Contains("FCoE(10G Twinax)"))
                 {
-                    adjLocStr = adjLocStr.Replace("FCoE(Twinax)", "");
+                    adjLocStr = adjLocStr.Replace("FCoE(10G Twinax)", "");
                 }
 
                 // The expected form is a type label followed by "[entity.module.port]". The

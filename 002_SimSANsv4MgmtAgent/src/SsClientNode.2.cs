@@ -889,6 +889,7 @@ namespace SimSANs_v4_MgmtAgent
                 moduleCnt = Convert.ToInt32(retVal);
 
                 //-- second, get module-port count
+                isFound = false;
                 retVal = SsConst.ssGetStringValueFromFileByKeyword(mainIniFileName, keyword2, ref isFound);
                 if (isFound == false)
                 {

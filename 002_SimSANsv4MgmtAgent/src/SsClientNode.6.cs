@@ -434,7 +434,9 @@ namespace SimSANs_v4_MgmtAgent
 
                 System.IO.File.WriteAllText(mainIniName, sb.ToString());
 
-                if (simConnStr != "")
+                // The link block is rewritten also when no port is cabled any more, so pulled
+                // cables do not come back from the old block.
+                if (simConnStr != "" || File.Exists(nedFileName))
                 {
                     StringBuilder       sb4MgmtNedFile = new StringBuilder();
                     string[]            allLns4MgmtNedNile = System.IO.File.ReadAllLines(nedFileName);
