@@ -405,6 +405,9 @@ namespace IxmeLin
                     case SANNODE_TREENODE_TYPE_AL_PORT_STATUS_CONF:
                     case SANNODE_TREENODE_TYPE_AL_PORT_DATA_RATE_CONF:
                     case SANNODE_TREENODE_TYPE_AL_PORT_DATA_RATE_CAP:
+                    case SANNODE_TREENODE_TYPE_AL_PORT_RXBUF:
+                    case SANNODE_TREENODE_TYPE_AL_PORT_EXCH_ALLOC:
+                    case SANNODE_TREENODE_TYPE_AL_PORT_SFP:
                     case SANNODE_TREENODE_TYPE_AL_PORT_NPIV_TITLE:
                         // If user is viewing port attribute view
                         // refresh display.
@@ -416,6 +419,8 @@ namespace IxmeLin
                     // alter the attribute panel as well.
                     case SANNODE_TREENODE_TYPE_AL_DEV_LINK_ENABLED:
                     case SANNODE_TREENODE_TYPE_AL_DEV_STATUS_CONF:
+                    case SANNODE_TREENODE_TYPE_AL_CLIENT_INIT_ROOT:
+                    case SANNODE_TREENODE_TYPE_AL_CLIENT_TGT_ROOT:
                     // These literal tree node types are grouped with the device and backend
                     // attribute cases and are matched by value.
                     case 43000:

@@ -529,7 +529,7 @@ namespace IxmeLin
 				}
 				else
 				{
-					String initinqStr = "FENTALIA SimSANs Disk    v4.0";
+					String initinqStr = "FENTALIASimSANs Disk    v4.0";
 					byte[] inqStrBytes = SsConst.ssStringToByteArray(initinqStr);
 					System.Array.Copy(inqStrBytes, newLun.m_inqStrCharArray, SANSW_NODE_TYPE_PORT_ADJ_WWN);
 				}

@@ -410,9 +410,10 @@ namespace IxmeLin
             int hostIdx = (int) cmnd.m_reserved_1;
             // m_reserved_2 is 1 for an initiator port and 0 for a target port.
             bool isInit = cmnd.m_reserved_2 == 1;
-            int adapterIdx = (int) cmnd.m_reserved_3;
-            int portIdx = (int) cmnd.m_reserved_4;
-            int tgtArrayIdx = (int) cmnd.m_reserved_5;
+            // the port's location, packed by the issue method as entity, adapter, port
+            int tgtArrayIdx = (int) cmnd.m_reserved_3;
+            int adapterIdx = (int) cmnd.m_reserved_4;
+            int portIdx = (int) cmnd.m_reserved_5;
             var wwpn = new byte[8];
             Array.Copy(cmnd.m_reserved_11, wwpn, 8);
             if (cmnd.m_status == 0)
@@ -459,6 +460,7 @@ namespace IxmeLin
                 m_writeLog(
                     "Assign " + (isInit ? "init" : "tgt") + " port to device[" + devIdx +
                     "] client(" + hostIdx + ") failed, reasonStr: " + reasonStr, 0);
+                _resetMyFscmtProgBar();
             }
             m_currFastCommitCmnd = 0;
             m_fastCommitOn = false;

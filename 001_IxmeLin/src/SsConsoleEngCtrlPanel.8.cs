@@ -492,11 +492,10 @@ namespace IxmeLin {
 //-- TRC only --//
 		private void treeView_trace_entry_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e) {
 
-			// Clicking the node that is already selected returns at once, so the detail tree is
-			// not rebuilt for it.
-			if(treeView_trace_entry.SelectedNode != null) {
-				if (object.ReferenceEquals(treeView_trace_entry.SelectedNode, e.Node)) return;
-			}
+			// Clicking the entry whose detail is already shown returns at once, so the detail tree
+			// is not rebuilt for it. (Under mono the clicked node is already the selected one when
+			// this event comes, so the selection cannot tell.)
+			if (object.ReferenceEquals(prevSelectedTraceEntryNode, e.Node)) return;
 
 			// The previously selected entry is restored to the normal list look before the new one
 			// is styled.
@@ -676,9 +675,7 @@ namespace IxmeLin {
 
 			// The detail tree follows the same rules as the entry tree, but it uses its own base
 			// colour and its own remembered node.
-			if(treeView_trace_detail.SelectedNode != null) {
-				if (object.ReferenceEquals(treeView_trace_detail.SelectedNode, e.Node)) return;
-			}
+			if (object.ReferenceEquals(prevSelectedTraceItemNode, e.Node)) return;
 
 			if (prevSelectedTraceItemNode != null) {
 				prevSelectedTraceItemNode.ForeColor = SystemColors.WindowText;

@@ -133,7 +133,8 @@ namespace IxmeLin
     {
         NONE   = SsConst.ENTITY_TYPE_NONE,
         DEVICE = SsConst.ENTITY_TYPE_DEV,
-        SW     = SsConst.ENTITY_TYPE_SW
+        // the server (host): its ports get the HOST symbolic names and host mx ids (12.cs)
+        SW     = SsConst.ENTITY_TYPE_HOST
     }
 
     public enum SANSW_STATUS_TYPE : uint

@@ -218,6 +218,7 @@ namespace IxmeLin
             this.button_trace_load = new System.Windows.Forms.Button();
             this.button_trace_save = new System.Windows.Forms.Button();
             this.button_trace_saveWireshark = new System.Windows.Forms.Button();
+            this.button_trace_collect = new System.Windows.Forms.Button();
             this.groupBox_trace_entry = new System.Windows.Forms.GroupBox();
             this.treeView_trace_entry = new System.Windows.Forms.TreeView();
             this.groupBox_trace_detail = new System.Windows.Forms.GroupBox();
@@ -2312,6 +2313,7 @@ namespace IxmeLin
             this.groupBox_trace_ctrl.Controls.Add(this.button_trace_load);
             this.groupBox_trace_ctrl.Controls.Add(this.button_trace_save);
             this.groupBox_trace_ctrl.Controls.Add(this.button_trace_saveWireshark);
+            this.groupBox_trace_ctrl.Controls.Add(this.button_trace_collect);
             this.groupBox_trace_ctrl.Location = new System.Drawing.Point(8, 8);
             this.groupBox_trace_ctrl.Name = "groupBox_trace_ctrl";
             this.groupBox_trace_ctrl.Size = new System.Drawing.Size(1176, 56);
@@ -2387,6 +2389,15 @@ namespace IxmeLin
             this.button_trace_saveWireshark.Text = "Save for Wireshark";
             this.button_trace_saveWireshark.Click += new System.EventHandler(this.button_trace_saveWireshark_Click);
             // 
+            // button_trace_collect
+            // 
+            this.button_trace_collect.Location = new System.Drawing.Point(1006, 19);
+            this.button_trace_collect.Name = "button_trace_collect";
+            this.button_trace_collect.Size = new System.Drawing.Size(100, 25);
+            this.button_trace_collect.TabIndex = 186;
+            this.button_trace_collect.Text = "Collect";
+            this.button_trace_collect.Click += new System.EventHandler(this.button_trace_collect_Click);
+            // 
             // groupBox_trace_entry
             // 
             this.groupBox_trace_entry.Controls.Add(this.treeView_trace_entry);
@@ -2453,6 +2464,7 @@ namespace IxmeLin
             // richTextBox_trace_hex
             // 
             this.richTextBox_trace_hex.Font = new System.Drawing.Font("Courier New", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.richTextBox_trace_hex.HideSelection = false;
             this.richTextBox_trace_hex.Location = new System.Drawing.Point(74, 20);
             this.richTextBox_trace_hex.Name = "richTextBox_trace_hex";
             this.richTextBox_trace_hex.ReadOnly = true;
@@ -2464,6 +2476,7 @@ namespace IxmeLin
             // richTextBox_trace_ascii
             // 
             this.richTextBox_trace_ascii.Font = new System.Drawing.Font("Courier New", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.richTextBox_trace_ascii.HideSelection = false;
             this.richTextBox_trace_ascii.Location = new System.Drawing.Point(500, 20);
             this.richTextBox_trace_ascii.Name = "richTextBox_trace_ascii";
             this.richTextBox_trace_ascii.ReadOnly = true;
@@ -3646,6 +3659,7 @@ namespace IxmeLin
         private System.Windows.Forms.Button button_trace_load;
         private System.Windows.Forms.Button button_trace_save;
         private System.Windows.Forms.Button button_trace_saveWireshark;
+        private System.Windows.Forms.Button button_trace_collect;
         private System.Windows.Forms.GroupBox groupBox_trace_entry;
         private System.Windows.Forms.TreeView treeView_trace_entry;
         private System.Windows.Forms.GroupBox groupBox_trace_detail;

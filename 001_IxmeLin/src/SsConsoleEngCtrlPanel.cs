@@ -253,7 +253,7 @@ namespace IxmeLin
             }
             else
             {
-                m_writeLog(lsStr + " trace port selection succeeded failed, reasonStr: " + reasonStr, 0);
+                m_writeLog(lsStr + " trace port selection failed, reasonStr: " + reasonStr, 0);
 
                 m_traceAccessLock.WaitOne();
                 button_trace_save.Enabled = true;
@@ -649,6 +649,18 @@ namespace IxmeLin
             }
         }
 
+        /// <summary>
+        /// Collects on demand, as the worker thread does each time the frequency count runs out;
+        /// the count starts again from here. Failures are logged by the command's issuer.
+        /// </summary>
+        private void button_trace_collect_Click(object sender, EventArgs e)
+        {
+            m_traceAccessLock.WaitOne();
+            traceCommon_issueCollectTraceCmnd();
+            m_currFreqCnt = m_traceFrequency;
+            m_traceAccessLock.ReleaseMutex();
+        }
+
         private void button_trace_startStop_Click(object sender, EventArgs e)
         {
             MethodBase methodName = MethodBase.GetCurrentMethod();
@@ -866,9 +878,8 @@ namespace IxmeLin
             totalNs = totalNs / 1000;
             UInt64 totalNs_msec = totalNs % 1000;
             totalNs = totalNs / 1000;
-            // Seconds are taken modulo 1000 before the hour/minute split, so timestamps of 1000 s
-            // or more wrap. For example, 3723 s is printed as 00:12:03.
-            UInt64 totalNs_sec = totalNs % 1000;
+            // For example, 3723 s is printed as 01:02:03.
+            UInt64 totalNs_sec = totalNs;
             UInt64 totalNs_sec_s = totalNs_sec % 60;
             UInt64 totalNs_sec_min = totalNs_sec / 60; 
             UInt64 totalNs_min = totalNs_sec_min % 60;

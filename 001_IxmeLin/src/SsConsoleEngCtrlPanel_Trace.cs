@@ -54,9 +54,7 @@ namespace IxmeLin {
             }
             else
             {
-                // This failure text also appears on the stop path, so log readers cannot tell a
-                // failed stop from a failed start by its wording.
-                m_writeLog("Analyzer trace was unable to start, reasonStr: " + reasonStr, (int)eLogDestType.LOG_BOTH);
+                m_writeLog("Analyzer trace was unable to stop, reasonStr: " + reasonStr, (int)eLogDestType.LOG_BOTH);
 
                 traceCommon_enableDisableControls(false, false, false);
                 button_trace_startStop.Text = "Stop";
@@ -305,10 +303,11 @@ namespace IxmeLin {
 
                 if (traceEntry.m_proto == (uint)eSsTraceProtoType.SS_TRACE_PROTO_TYPE_FC)
                 {
-                    // Entries shorter than the named minimum are dropped without a log line or a
-                    // tree node, so the tree can hold fewer nodes than the collected entry count
-                    // and trace ids can show gaps.
-                    if (traceEntry.m_traceBuff.Length < SANSW_NODE_TYPE_PORT_DATA_RATE_CONF)
+                    // Entries whose captured length is below the named minimum are dropped without
+                    // a log line or a tree node, so the tree can hold fewer nodes than the
+                    // collected entry count and trace ids can show gaps. (m_traceBuff itself always
+                    // holds 192 bytes.)
+                    if (traceEntry.m_actualLen < SANSW_NODE_TYPE_PORT_DATA_RATE_CONF)
                     {
                         continue;
                     }
@@ -356,7 +355,7 @@ namespace IxmeLin {
                     // The FIP and FCoE branches each check a different minimum length; both must
                     // still cover the address block plus the 10- or 46-byte header copied below,
                     // or Array.Copy throws and stops the whole load.
-                    if (traceEntry.m_traceBuff.Length < SANSW_NODE_TYPE_PORT_ADJ_WWN)
+                    if (traceEntry.m_actualLen < SANSW_NODE_TYPE_PORT_ADJ_WWN)
                     {
                         continue;
                     }
@@ -410,7 +409,7 @@ namespace IxmeLin {
                 else if (traceEntry.m_proto == (uint)eSsTraceProtoType.SS_TRACE_PROTO_TYPE_FCOE)
                 {
                     // Same silent skip as the FC branch, using the FCoE minimum length.
-                    if (traceEntry.m_traceBuff.Length < SANSW_NODE_TYPE_SW_MOD_CPU_ID)
+                    if (traceEntry.m_actualLen < SANSW_NODE_TYPE_SW_MOD_CPU_ID)
                     {
                         continue;
                     }

@@ -106,10 +106,15 @@ namespace IxmeLin
                 m_logAccessLock.ReleaseMutex();
                 isLogLockAcquired = false;
 
-                // the box is only written on its own thread
+                // the box is only written on its own thread, once for all the lines logged
+                // while a refresh is queued
                 if (this.InvokeRequired)
                 {
-                    this.BeginInvoke(new MethodInvoker(_ssShowLog));
+                    if (!m_isLogShowPending)
+                    {
+                        m_isLogShowPending = true;
+                        this.BeginInvoke(new MethodInvoker(_ssShowLog));
+                    }
                 }
                 else if (m_isClosing == false)
                 {
@@ -126,8 +131,11 @@ namespace IxmeLin
             }
         }
 
+        private volatile bool m_isLogShowPending = false;
+
         private void _ssShowLog()
         {
+            m_isLogShowPending = false;
             if (m_isClosing == true)
             {
                 return;

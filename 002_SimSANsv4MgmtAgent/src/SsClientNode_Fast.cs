@@ -445,7 +445,7 @@ namespace SimSANs_v4_MgmtAgent
                             int currIdx = Convert.ToInt32(valStrOldArr[0]);
                             if (currIdx == clientIdx)
                             {
-                                valStrNew = valStrOld + "|" + newLunIdx.ToString();
+                                valStrNew = allStrOld + "|" + newLunIdx.ToString();
                                 SsConst.ssModifyOneLineInFile(tgtFile, allStrOld, valStrNew);
 
                                 todoAction = true;
@@ -560,7 +560,7 @@ namespace SimSANs_v4_MgmtAgent
                                             + "|"
                                             + diskSizeGB.ToString()
                                             + "|512|10|0|0|4|50|91|0|0|2"
-                                            + "|FENTALIA_SimSANs_Disk____v4.0";
+                                            + "|FENTALIASimSANs_Disk____v4.0";
                     if (numLuNum == 0)
                     {
                         SsConst.ssAddOneLineInFile(tgtFile, seachingKw, newLunValStr);
