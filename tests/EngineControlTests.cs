@@ -29,6 +29,7 @@ namespace SimSANs.Tests
                 r.Click("button_ECP_Stop");
                 Assert.True(WaitFor(() => r.Eng.m_engineState == SsConst.ENGINE_STATE_OFFLINE));
                 Assert.True(r.WaitLog("Engine is stopped"));
+                Assert.True(WaitFor(() => r.Console.Call(() => r.P<TextBox>("textBox_ECP_engState").Text) == "Offline"));
                 r.Click("button_ECP_Unlock");
                 Assert.True(WaitFor(() => r.Eng.m_owner == "000.000.000.000:00000"));
             }
