@@ -80,7 +80,8 @@ namespace SimSANs.Tests
         public void Lock()
         {
             Click("button_ECP_Lock");
-            UiHost<SsAgentMainWindow>.WaitFor(() => P<bool>("m_isEngLockedByMe"));
+            // the owner notification can come before the lock's completion
+            UiHost<SsAgentMainWindow>.WaitFor(() => P<bool>("m_isEngLockedByMe") && !P<bool>("m_isLockPending"));
         }
 
         public void Dispose()

@@ -86,9 +86,50 @@ namespace SimSANs.Tests
             }));
         }
 
-        public R Call<R>(Func<R> f) { return (R)Window.Invoke(f); }
+        public R Call<R>(Func<R> f)
+        {
+            R result = default(R);
+            Do(() => result = f());
+            return result;
+        }
 
-        public void Do(Action a) { Window.Invoke(a); }
+        // Runs the action on the UI thread. A message box that it opens and that nothing in the
+        // test closes would hold the UI thread for good: it is closed and fails the test.
+        public void Do(Action a)
+        {
+            if (!Window.InvokeRequired)
+            {
+                a();
+                return;
+            }
+            Exception error = null;
+            IAsyncResult done = Window.BeginInvoke(new Action(() => { try { a(); } catch (Exception e) { error = e; } }));
+            string boxes = "";
+            for (int t = 0; !done.AsyncWaitHandle.WaitOne(1000); t++)
+            {
+                if (t == 120) { throw new TimeoutException("the UI thread does not answer"); }
+                if (t % 20 == 19) { boxes += CloseMessageBox(); }
+            }
+            if (error != null) { throw error; }
+            if (boxes != "") { throw new Exception("an unexpected message box: " + boxes); }
+        }
+
+        private static string CloseMessageBox()
+        {
+            return (string)UiHost<Form>.Ui().Invoke(new Func<string>(() =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    if (f.GetType().Name == "MessageBoxForm")
+                    {
+                        string text = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                        f.Close();
+                        return text + "\n";
+                    }
+                }
+                return "";
+            }));
+        }
 
         public object Field(string name)
         {
@@ -113,6 +154,10 @@ namespace SimSANs.Tests
 
         public void Dispose()
         {
+            // the program's socket threads log the end of its connections into the window: they
+            // get a moment first (the agent answers a line logged into a closed window with a
+            // message box, on the socket's thread, that holds its node list lock)
+            Thread.Sleep(1000);
             try { Do(() => Window.Close()); } catch (Exception) { }
         }
     }

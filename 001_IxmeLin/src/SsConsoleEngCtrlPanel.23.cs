@@ -957,6 +957,8 @@ namespace IxmeLin
             textBox_node_ioStats_simtime.Text = "";
             textBox_node_ioStats_thruput.Text = "";
 
+            // The selected node left the tree with it
+            m_selectedDevIoStatsNode = null;
         }
 
         /// <summary>
@@ -1109,8 +1111,9 @@ namespace IxmeLin
         private void treeView_node_ioStats_NodeMouseClick(object sender, System.Windows.Forms.TreeNodeMouseClickEventArgs e)
         {
             // Clicking the node that is already selected does nothing, so its data is not
-            // reloaded.
-            if (treeView_node_ioStats.SelectedNode != null && treeView_node_ioStats.SelectedNode == e.Node)
+            // reloaded. The tree's own selection can be on the node before the click (a tree
+            // selects its first node when it gets the focus), so the panel's selection is compared.
+            if (m_selectedDevIoStatsNode != null && m_selectedDevIoStatsNode == e.Node)
             {
                 return;
             }

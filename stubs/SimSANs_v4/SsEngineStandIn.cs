@@ -460,7 +460,7 @@ namespace SimSANs_v4_StandIn
             return collect;
         }
 
-        // iostats.txt: a line "entity" starts the next host or device; each following
+        // iostats.txt: a line "entity" starts the next host (in host index order); each following
         // "index|deviceId|device WWN|reads/s|blocks/read|us/read|writes/s|blocks/write|us/write"
         // line is one of its SCSI devices. The counters are the rates over the simulated (running) time.
         private SsGetDevIoStatsHdr _ssGetIoStats()
