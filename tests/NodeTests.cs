@@ -57,53 +57,20 @@ namespace SimSANs.Tests
             File.WriteAllText(path, File.ReadAllText(path).Replace(after, lines));
         }
 
-        // the text of an open message box, closed as a user closes it
-        static string CloseBox(Rig r)
-        {
-            return r.Console.Call(() =>
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    if (f.GetType().Name == "MessageBoxForm")
-                    {
-                        string text = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-                        f.Close();
-                        return text;
-                    }
-                }
-                return null;
-            });
-        }
-
-        // a user action on the panel's thread; returns the texts of the message boxes it showed
-        static string Act(Rig r, Action a)
-        {
-            bool done = false;
-            string boxes = "";
-            r.Console.Window.BeginInvoke(new Action(() => { try { a(); } finally { done = true; } }));
-            WaitFor(() =>
-            {
-                string box = CloseBox(r);
-                if (box != null) { boxes += box + "\n"; }
-                return done;
-            });
-            return boxes;
-        }
-
         // a click on a tree item as the tree's NodeMouseClick handler gets it
         static string Pick(Rig r, string tree, Func<N, bool> pick)
         {
             TreeView t = r.P<TreeView>(tree);
             N n = r.Console.Call(() => All(t.Nodes).First(pick));
             MethodInfo h = typeof(P).GetMethod(tree + "_NodeMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
-            return Act(r, () => h.Invoke(r.Panel, new object[] { t, new TreeNodeMouseClickEventArgs(n, MouseButtons.Right, 1, 0, 0) }));
+            return r.Act(() => h.Invoke(r.Panel, new object[] { t, new TreeNodeMouseClickEventArgs(n, MouseButtons.Right, 1, 0, 0) }));
         }
 
         // a panel button pressed on its tab
         static string Press(Rig r, string button)
         {
             Button b = r.P<Button>(button);
-            return Act(r, () =>
+            return r.Act(() =>
             {
                 for (Control c = b.Parent; c != null; c = c.Parent)
                 {
@@ -116,7 +83,7 @@ namespace SimSANs.Tests
         static string Menu(Rig r, string item)
         {
             ToolStripMenuItem m = r.P<ToolStripMenuItem>(item);
-            return Act(r, () => m.PerformClick());
+            return r.Act(() => m.PerformClick());
         }
 
         static bool MenuOn(Rig r, string item)
@@ -129,7 +96,7 @@ namespace SimSANs.Tests
         static string Choose(Rig r, string combo, string value)
         {
             ToolStripComboBox c = r.P<ToolStripComboBox>(combo);
-            return Act(r, () => c.SelectedIndex = c.Items.IndexOf(value));
+            return r.Act(() => c.SelectedIndex = c.Items.IndexOf(value));
         }
 
         static void Type(Rig r, string box, string text)
@@ -691,7 +658,7 @@ namespace SimSANs.Tests
                 // the other console's menus refuse, and so does the agent if a request comes
                 Assert.True(WaitFor(() => otherEng.m_owner == r.Eng.m_owner));
                 MethodInfo qdepth = typeof(P).GetMethod("nodeConfig_hostChangeScsiQueDepth", BindingFlags.NonPublic | BindingFlags.Instance);
-                string box = Act(r, () => qdepth.Invoke(otherPanel, new object[] { null, EventArgs.Empty }));
+                string box = r.Act(() => qdepth.Invoke(otherPanel, new object[] { null, EventArgs.Empty }));
                 Assert.StartsWith("Please lock engine before attempting to change scsi queue depth.", box);
                 Mutex nodeLock = (Mutex)Rig.Get(otherPanel, "m_nodeAccessLock");
                 other.Do(() =>

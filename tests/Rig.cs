@@ -61,6 +61,27 @@ namespace SimSANs.Tests
             });
         }
 
+        // a user action on the panel's thread; returns the texts of the message boxes it showed,
+        // closed as a user closes them
+        public string Act(Action a)
+        {
+            bool done = false;
+            string boxes = "";
+            Console.Window.BeginInvoke(new Action(() => { try { a(); } finally { done = true; } }));
+            UiHost<SsAgentMainWindow>.WaitFor(() =>
+            {
+                boxes += UiHost<Form>.CloseMessageBox();
+                return done;
+            }, 30000);
+            return boxes;
+        }
+
+        // clicks a panel button as Click does, without waiting on a message box its handler shows
+        public string Press(string button)
+        {
+            return Act(() => Click(button));
+        }
+
         public void Text(string control, string text)
         {
             Console.Do(() => ((Control)Get(Panel, control)).Text = text);

@@ -91,7 +91,7 @@ namespace SimSANs.Tests
                 if (opt != null) { Options(r).SelectedItem = opt; }
                 else { r.P<TextBox>("textBox_sanSw_itemValue").Text = value; }
             });
-            Assert.Null(Press(r, "button_sanSw_setItem"));
+            Assert.Equal("", r.Press("button_sanSw_setItem"));
         }
 
         static SsSanSw Sw(Rig r, int sw) { return (SsSanSw)r.P<SsSanFabric>("m_sanSwData").m_switches[sw]; }
@@ -113,27 +113,6 @@ namespace SimSANs.Tests
         static string Etc(Rig r, string file) { return File.ReadAllText(Path.Combine(r.RunDir, "SimSANs_Engines", "Eng1", "etc", file)); }
 
         static string Ned(Rig r) { return File.ReadAllText(Path.Combine(r.RunDir, "SimSANs_Engines", "Eng1", "SimSANs_v4.ned")); }
-
-        // presses a button on its tab as r.Click does, without waiting on a message box its handler
-        // shows: the box is closed and its text returned (null when none showed)
-        static string Press(Rig r, string button)
-        {
-            Button b = r.P<Button>(button);
-            r.Console.Do(() =>
-            {
-                TabPage tab = (TabPage)r.P<Control>("tabPage_sanSw");
-                ((TabControl)tab.Parent).SelectedTab = tab;
-            });
-            IAsyncResult done = r.Console.Window.BeginInvoke(new Action(() => b.PerformClick()));
-            Form box = null;
-            Assert.True(WaitFor(() => done.IsCompleted
-                || (box = r.Console.Call(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"))) != null));
-            if (box == null) { return null; }
-            string text = r.Console.Call(() => (string)Rig.Get(box, "msgbox_text"));
-            r.Console.Do(() => box.Close());
-            Assert.True(WaitFor(() => done.IsCompleted));
-            return text;
-        }
 
         [Fact]
         public void LoadShowsSwitchesLineCardsPortsAndPortSettings()
@@ -399,24 +378,24 @@ namespace SimSANs.Tests
 
                 SelectSwItem(r, 0, "Linecard Count");
                 r.Text("textBox_sanSw_itemValue", "9");
-                Assert.Contains("Invalid linecard count, valid range [1,8]", Press(r, "button_sanSw_setItem"));
+                Assert.Contains("Invalid linecard count, valid range [1,8]", r.Press("button_sanSw_setItem"));
                 SelectSwItem(r, 0, "Linecard Port Count");
                 r.Text("textBox_sanSw_itemValue", "65");
-                Assert.Contains("Invalid linecard port count, valid range [1,64]", Press(r, "button_sanSw_setItem"));
+                Assert.Contains("Invalid linecard port count, valid range [1,64]", r.Press("button_sanSw_setItem"));
                 r.Text("textBox_sanSw_lcCnt", "8");
                 r.Text("textBox_sanSw_lcPortCnt", "0");
-                Assert.Contains("LC range [1,8], LCP range [1,64]", Press(r, "button_sanSw_addSw"));
+                Assert.Contains("LC range [1,8], LCP range [1,64]", r.Press("button_sanSw_addSw"));
                 Assert.Single(r.P<SsSanFabric>("m_sanSwData").m_switches);
 
                 SelectSw(r, 0);
                 r.Text("textBox_sanSw_cloneCnt", "4");
-                Assert.Contains("Switch clone count cannot exceed 3", Press(r, "button_sanSw_cloneSw"));
+                Assert.Contains("Switch clone count cannot exceed 3", r.Press("button_sanSw_cloneSw"));
                 r.Text("textBox_sanSw_cloneCnt", "3");
                 r.Click("button_sanSw_cloneSw");
                 r.Click("button_sanSw_confOn");
                 r.Text("textBox_sanSw_lcCnt", "1");
                 r.Text("textBox_sanSw_lcPortCnt", "1");
-                Assert.Contains("Switch count (4) limit reached", Press(r, "button_sanSw_addSw"));
+                Assert.Contains("Switch count (4) limit reached", r.Press("button_sanSw_addSw"));
 
                 // every switch gets its own address base on a 4096 boundary
                 uint[] bases = r.P<SsSanFabric>("m_sanSwData").m_switches.Cast<SsSanSw>().Select(s => s.m_addrBase).ToArray();

@@ -114,7 +114,8 @@ namespace SimSANs.Tests
             if (boxes != "") { throw new Exception("an unexpected message box: " + boxes); }
         }
 
-        private static string CloseMessageBox()
+        // the text of an open message box (with a line end), closed as a user closes it; "" when none is open
+        public static string CloseMessageBox()
         {
             return (string)UiHost<Form>.Ui().Invoke(new Func<string>(() =>
             {

@@ -51,20 +51,6 @@ namespace SimSANs.Tests
             });
         }
 
-        // runs a user action whose handler shows a message box, closes the box and returns its text
-        static string Box(Rig r, Action act)
-        {
-            r.Console.Window.BeginInvoke(act);
-            Form box = null;
-            Assert.True(WaitFor(() => (box = r.Console.Call(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"))) != null));
-            string text = r.Console.Call(() => (string)Rig.Get(box, "msgbox_text"));
-            r.Console.Do(() => box.Close());
-            Assert.True(WaitFor(() => r.Console.Call(() => !Application.OpenForms.Cast<Form>().Contains(box))));
-            return text;
-        }
-
-        static string Box(Rig r, string button) { return Box(r, () => r.Click(button)); }
-
         // commit, then the reload that follows the save
         static void Commit(Rig r)
         {
@@ -93,7 +79,7 @@ namespace SimSANs.Tests
                 {
                     r.Text("textBox_vsanId", ids[0]);
                     r.Text("textBox_vlanId", ids[1]);
-                    Assert.Contains("[Commit VSAN Changes]", Box(r, "button_addNewVsan"));
+                    Assert.Contains("[Commit VSAN Changes]", r.Press("button_addNewVsan"));
                 }
                 Commit(r);
                 Assert.Equal(new[] { "o VSAN[0] 10", "VLAN: 100", "switch[0] Domain_ID: not set", "o VSAN[1] 20", "VLAN: 200", "switch[0] Domain_ID: not set",
@@ -123,7 +109,7 @@ namespace SimSANs.Tests
                 Assert.Contains("x VSAN[1] 20", Tree(r));
                 r.Click("button_vsan_confOn");
                 Select(r, 20, false);
-                Assert.Contains("[Turn ON]", Box(r, "button_removeVsan"));
+                Assert.Contains("[Turn ON]", r.Press("button_removeVsan"));
                 r.Click("button_vsan_confOn");
                 Commit(r);
                 Assert.Contains("vsan_cnt=2", File.ReadAllText(Conf(r, "vsans.conf")));
@@ -155,14 +141,14 @@ namespace SimSANs.Tests
                 {
                     r.Text("textBox_vsanId", t[0]);
                     r.Text("textBox_vlanId", t[1]);
-                    Assert.Contains(t[2], Box(r, "button_addNewVsan"));
+                    Assert.Contains(t[2], r.Press("button_addNewVsan"));
                 }
 
                 Select(r, 2, true);
                 foreach (string d in new[] { "0", "240" })
                 {
                     r.Text("textBox_vsanSw_domainId", d);
-                    Assert.Contains("Domain_ID shall be [1, 239]", Box(r, "button_vsanSw_setDomainId"));
+                    Assert.Contains("Domain_ID shall be [1, 239]", r.Press("button_vsanSw_setDomainId"));
                 }
                 // a Domain_ID is unique within its VSAN
                 SsVsan two = new SsVsan();
@@ -179,10 +165,10 @@ namespace SimSANs.Tests
                 foreach (string[] t in ports)
                 {
                     r.Text("textBox_vsanSwLc0", t[0]);
-                    Assert.Contains(t[1], Box(r, "button_vsanSwLc0_add"));
+                    Assert.Contains(t[1], r.Press("button_vsanSwLc0_add"));
                 }
                 r.Text("textBox_vsanSwLc1", "0");
-                Assert.Contains("module[1]", Box(r, "button_vsanSwLc1_add"));
+                Assert.Contains("module[1]", r.Press("button_vsanSwLc1_add"));
                 // spaces and empty pieces are passed over
                 r.Text("textBox_vsanSwLc0", " 4 , 6 - 7 ,");
                 r.Click("button_vsanSwLc0_add");
@@ -217,7 +203,7 @@ namespace SimSANs.Tests
                 // the default VSAN gets ports back, it cannot give any away
                 Select(r, 1, true);
                 r.Text("textBox_vsanSwLc0", "4");
-                Assert.Contains("Cannot remove ports from VSAN 1", Box(r, "button_vsanSwLc0_remove"));
+                Assert.Contains("Cannot remove ports from VSAN 1", r.Press("button_vsanSwLc0_remove"));
                 Assert.Equal(1u, Owner(r, 4));
             }
         }
@@ -241,7 +227,7 @@ namespace SimSANs.Tests
                 Assert.StartsWith("No name server data", r.Console.Call(() => members.Nodes[0].Text));
 
                 r.Lock();
-                Assert.Contains("Engine is offline or paused", Box(r, "button_sns_refresh"));
+                Assert.Contains("Engine is offline or paused", r.Press("button_sns_refresh"));
                 r.Click("button_ECP_Run");
                 Assert.True(WaitFor(() => r.P<uint>("m_engState") == SsConst.ENGINE_STATE_ONLINE));
                 r.Click("button_sns_refresh");

@@ -849,8 +849,6 @@ namespace IxmeLin
             {
                 return;
             }
-            MethodBase currentMethod = System.Reflection.MethodInfo.GetCurrentMethod();
-            string methodHeader = "(" + currentMethod.Name + ") >> ";
             bool lockByMe = false;
 
             try
@@ -966,8 +964,6 @@ namespace IxmeLin
             {
                 return;
             }
-            MethodBase currentMethod = System.Reflection.MethodInfo.GetCurrentMethod();
-            string methodHeader = "(" + currentMethod.Name + ") >> ";
             bool lockByMe = false;
 
             try
