@@ -16,6 +16,14 @@ namespace SimSANs.Tests
             return new UiHost<SsAgentMainWindow>(() => new SsAgentMainWindow());
         }
 
+        public static UiHost<SsAgentMainWindow> StartListeningAgent(string runDir, int port)
+        {
+            UiHost<SsAgentMainWindow> agent = StartAgent(runDir);
+            agent.Do(() => ((TextBox)agent.Field("textBoxServerPort")).Text = port.ToString());
+            agent.Click("buttonStartListen");
+            return agent;
+        }
+
         private static bool CanConnect(int port)
         {
             try { using (TcpClient c = new TcpClient("127.0.0.1", port)) { return true; } }
@@ -38,6 +46,17 @@ namespace SimSANs.Tests
                 Assert.True(CanConnect(port));
                 agent.Click("buttonStopListen");
                 Assert.False(CanConnect(port));
+            }
+        }
+
+        [Fact]
+        public void ConsoleThatLogsInWhileTheWindowIsBusyHasItsLockAnswered()
+        {
+            // the window thread (a long log) stays busy for longer than the login waits to show the node
+            using (Rig r = new Rig(5000))
+            {
+                r.Lock();
+                Assert.True(r.P<bool>("m_isEngLockedByMe"));
             }
         }
     }

@@ -9,13 +9,15 @@ namespace SimSANs.Tests
 {
     public class ConsoleTests
     {
-        // a second console in the same test process stands for one started from another folder
-        public static UiHost<SsConsoleMainWindow> StartConsole(int agentPort, string phyPath = null)
+        // a second console in the same test process stands for one started from another folder;
+        // busyMs holds the window thread (all windows' here) right after the login is sent
+        public static UiHost<SsConsoleMainWindow> StartConsole(int agentPort, string phyPath = null, int busyMs = 0)
         {
             UiHost<SsConsoleMainWindow> console = new UiHost<SsConsoleMainWindow>(() => new SsConsoleMainWindow());
             if (phyPath != null) { console.Do(() => Rig.Set(console.Window, "m_consolePhyPath", phyPath)); }
             console.Do(() => ((TextBox)console.Field("textBoxAgentPort")).Text = agentPort.ToString());
-            console.Click("buttonConnect");
+            Button connect = (Button)console.Field("buttonConnect");
+            console.Do(() => { connect.PerformClick(); System.Threading.Thread.Sleep(busyMs); });
             return console;
         }
 
@@ -31,7 +33,7 @@ namespace SimSANs.Tests
         {
             string runDir = UiHost<SsAgentMainWindow>.NewAgentFolder();
             int port = UiHost<SsAgentMainWindow>.FreePort();
-            using (UiHost<SsAgentMainWindow> agent = EngineStandInTests.StartListeningAgent(runDir, port))
+            using (UiHost<SsAgentMainWindow> agent = AgentTests.StartListeningAgent(runDir, port))
             using (UiHost<SsConsoleMainWindow> console = StartConsole(port))
             {
                 Assert.True(UiHost<SsAgentMainWindow>.WaitFor(() => Engines(console).Length == 1));

@@ -19,12 +19,12 @@ namespace SimSANs.Tests
         public SsEngineNode Eng;
         public SsConsoleEngCtrlPanel Panel;
 
-        public Rig()
+        public Rig(int agentBusyMs = 0)
         {
             string bat = Path.Combine(RunDir, "Start_Eng1.bat");
             File.WriteAllText(bat, File.ReadAllText(bat).Replace(" 10028", " " + Port));
-            Agent = EngineStandInTests.StartListeningAgent(RunDir, Port);
-            Console = ConsoleTests.StartConsole(Port);
+            Agent = AgentTests.StartListeningAgent(RunDir, Port);
+            Console = ConsoleTests.StartConsole(Port, null, agentBusyMs);
             UiHost<SsAgentMainWindow>.WaitFor(() => ConsoleTests.Engines(Console).Length == 1);
             Eng = ConsoleTests.Engines(Console)[0];
             Console.Do(() => Console.Window.ssOpenEngCtrlPanel(Eng));

@@ -690,13 +690,15 @@ namespace IxmeLin
                 if (m_logMessage.Length >= 102400)
                 {
                     m_logMessage = "";
+                    this.richTextBox_ECP_Messages.Clear();
                 }
                 String ownerString = "[" + DateTime.Now.ToString() + "] ";
                 String addedString = ownerString + newMsg + "\n";
                 m_logMessage = addedString + this.m_logMessage;
-                // The whole box is replaced with the full log text on every write.
-                this.richTextBox_ECP_Messages.Clear();
-                this.richTextBox_ECP_Messages.Text = this.m_logMessage;
+                // Only the new line is put in, at the top of the box: setting the whole text of a
+                // long box takes seconds.
+                this.richTextBox_ECP_Messages.Select(0, 0);
+                this.richTextBox_ECP_Messages.SelectedText = addedString;
                 this.richTextBox_ECP_Messages.Refresh();
                 m_logAccessLock.ReleaseMutex();
                 isMutexLocked = false;

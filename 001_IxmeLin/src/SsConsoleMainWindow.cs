@@ -75,7 +75,7 @@ namespace IxmeLin
         private String m_logMessage = "";
         private Mutex m_logAccessLock = new Mutex(false);
 
-        private volatile bool m_isClosing = false;
+        private bool m_isClosing = false;
 
         private delegate void _ssAddEngineNodeCallback(SsAgentServerNode servNode, SsEngineNode engNode);
         private delegate void _ssUpdateMainWindowControlsCallback(SsAgentServerNode servNode);
@@ -98,22 +98,28 @@ namespace IxmeLin
                 if (m_logMessage.Length >= SsConst.SIZE_MAX_LOG)
                 {
                     m_logMessage = "";
+                    // the box is emptied with it, and lines not shown yet are dropped with it
+                    m_logToShow = "";
+                    m_isLogShowCleared = true;
                 }
                 String preFix = "[" + DateTime.Now.ToString() + "] ";
                 String logMessage = preFix + newMsg + "\n";
                 m_logMessage = logMessage + m_logMessage;
+                m_logToShow = logMessage + m_logToShow;
+
+                // the box is only written on its own thread, once for all the lines logged
+                // while a refresh is queued
+                bool isLogShowQueued = m_isLogShowPending;
+                m_isLogShowPending = true;
 
                 m_logAccessLock.ReleaseMutex();
                 isLogLockAcquired = false;
 
-                // the box is only written on its own thread, once for all the lines logged
-                // while a refresh is queued
                 if (this.InvokeRequired)
                 {
-                    if (!m_isLogShowPending)
+                    if (!isLogShowQueued)
                     {
-                        m_isLogShowPending = true;
-                        this.BeginInvoke(new MethodInvoker(_ssShowLog));
+                        this.BeginInvoke(new _ssShowLogCallback(_ssShowLog));
                     }
                 }
                 else if (m_isClosing == false)
@@ -131,18 +137,37 @@ namespace IxmeLin
             }
         }
 
-        private volatile bool m_isLogShowPending = false;
+        // lines logged and not shown yet (newest first), and whether the box is to be emptied
+        // first; both are kept under the log lock
+        private String m_logToShow = "";
+        private bool m_isLogShowCleared = false;
+        private bool m_isLogShowPending = false;
+
+        private delegate void _ssShowLogCallback();
 
         private void _ssShowLog()
         {
+            m_logAccessLock.WaitOne();
+            String logToShow = m_logToShow;
+            bool isLogShowCleared = m_isLogShowCleared;
+            m_logToShow = "";
+            m_isLogShowCleared = false;
             m_isLogShowPending = false;
+            m_logAccessLock.ReleaseMutex();
+
             if (m_isClosing == true)
             {
                 return;
             }
-            richTextBoxMessages.Clear();
-
-            richTextBoxMessages.Text = m_logMessage;
+            if (isLogShowCleared)
+            {
+                richTextBoxMessages.Clear();
+            }
+            // Only the new lines are put in, at the top of the box: setting the whole text of a
+            // long box takes seconds. The lines below move down and are drawn again.
+            richTextBoxMessages.Select(0, 0);
+            richTextBoxMessages.SelectedText = logToShow;
+            richTextBoxMessages.Invalidate();
         }
         #endregion
 

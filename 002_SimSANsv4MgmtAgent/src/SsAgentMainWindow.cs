@@ -42,6 +42,7 @@ namespace SimSANs_v4_MgmtAgent
         public string m_engName = "";
         public int m_nodeType;
         public int m_port;
+        public SsClientNode m_clientNode;
 
         /// <summary>
         /// Construct a SsAysncCallbackClientNode 
@@ -52,7 +53,8 @@ namespace SimSANs_v4_MgmtAgent
         /// <param name="engName">Client engine name</param>
         /// <param name="nodeType">Client node type</param>
         /// <param name="port">Client TCP port</param>
-        public SsAysncCallbackClientNode(SsAgentMainWindow mainWindow, IPAddress ipAddr, String phyPath, String engName, int nodeType, int port)
+        /// <param name="clientNode">Client node that armed the receive</param>
+        public SsAysncCallbackClientNode(SsAgentMainWindow mainWindow, IPAddress ipAddr, String phyPath, String engName, int nodeType, int port, SsClientNode clientNode)
         {
             m_mainWindow = mainWindow;
             m_ipAddr = ipAddr;
@@ -60,6 +62,7 @@ namespace SimSANs_v4_MgmtAgent
             m_engName = engName;
             m_nodeType = nodeType;
             m_port = port;
+            m_clientNode = clientNode;
         }
     }
 
@@ -124,11 +127,15 @@ namespace SimSANs_v4_MgmtAgent
                 if (m_logMessage.Length >= 102400)
                 {
                     m_logMessage = "";
+                    // the box is emptied with it, and lines not shown yet are dropped with it
+                    m_logToShow = "";
+                    m_isLogShowCleared = true;
                 }
                 String preFix = "[" + DateTime.Now.ToString() + "] ";
                 String logMessage = preFix + newMsg + "\n";
                 // New entries are prepended, so the newest shows at the top of the box.
                 m_logMessage = logMessage + m_logMessage;
+                m_logToShow = logMessage + m_logToShow;
                 // Socket and timer threads log too; the box is only written on its own thread,
                 // once for all the lines logged while a refresh is queued.
                 if (this.InvokeRequired)
@@ -136,7 +143,7 @@ namespace SimSANs_v4_MgmtAgent
                     if (!m_isLogShowPending)
                     {
                         m_isLogShowPending = true;
-                        this.BeginInvoke(new MethodInvoker(_ssShowLog));
+                        this.BeginInvoke(new _ssShowLogCallback(_ssShowLog));
                     }
                 }
                 else
@@ -159,14 +166,33 @@ namespace SimSANs_v4_MgmtAgent
             }
         }
 
-        private volatile bool m_isLogShowPending = false;
+        // lines logged and not shown yet (newest first), and whether the box is to be emptied
+        // first; both are kept under the log lock
+        private String m_logToShow = "";
+        private bool m_isLogShowCleared = false;
+        private bool m_isLogShowPending = false;
+
+        private delegate void _ssShowLogCallback();
 
         private void _ssShowLog()
         {
+            m_logAccessLock.WaitOne();
+            String logToShow = m_logToShow;
+            bool isLogShowCleared = m_isLogShowCleared;
+            m_logToShow = "";
+            m_isLogShowCleared = false;
             m_isLogShowPending = false;
-            richTextBoxMessages.Clear();
+            m_logAccessLock.ReleaseMutex();
 
-            richTextBoxMessages.Text = m_logMessage;
+            if (isLogShowCleared)
+            {
+                richTextBoxMessages.Clear();
+            }
+            // Only the new lines are put in, at the top of the box: setting the whole text of a
+            // long box takes seconds. The lines below move down and are drawn again.
+            richTextBoxMessages.Select(0, 0);
+            richTextBoxMessages.SelectedText = logToShow;
+            richTextBoxMessages.Invalidate();
         }
 
         public void m_writeLog(String newMsg)
@@ -496,9 +522,9 @@ namespace SimSANs_v4_MgmtAgent
             if (this.InvokeRequired)
             {
                 ssAddNodeCallback cb = new ssAddNodeCallback(_ssAddNode);
-                // BeginInvoke queues the add on the UI thread. The next receive looks the node up
-                // in the tree, so the add is waited for, but only for a while: the UI thread may
-                // itself be waiting for the end node lock that this thread holds.
+                // BeginInvoke queues the add on the UI thread. Later lookups in the tree find the
+                // node once it is added, so the add is waited for, but only for a while: the UI
+                // thread may itself be waiting for the end node lock that this thread holds.
                 IAsyncResult added = this.BeginInvoke(cb, 
                     new object[] {isConsole, clientNode});
                 added.AsyncWaitHandle.WaitOne(2000);

@@ -30,6 +30,9 @@ namespace SimSANs_v4_MgmtAgent
                 if (lockTaken == false) { throw new Exception("unable to acquire endNodeListAccessLock"); }
 
                 theClient = mainWindow.ssFindClientNode(state.m_ipAddr, state.m_phyPath, state.m_engName, state.m_nodeType, state.m_port);
+                // A logged-in node is shown by the window thread, which may not have added it to
+                // the tree yet: the node that armed the receive handles it.
+                if (theClient == null) { theClient = state.m_clientNode; }
                 if (theClient == null) { throw new Exception("cannot find clientNode (" + state.m_ipAddr.ToString() + ", " + state.m_nodeType + ")"); }
                 if (theClient.m_socketSession == null) { throw new Exception("null socketSession"); }
 
@@ -178,7 +181,7 @@ namespace SimSANs_v4_MgmtAgent
             {
                 if (m_socketSession != null)
                 {
-                    SsAysncCallbackClientNode theState = new SsAysncCallbackClientNode(m_mainWindow, m_ipAddr, m_phyPath, m_engName, m_nodeType, m_port);
+                    SsAysncCallbackClientNode theState = new SsAysncCallbackClientNode(m_mainWindow, m_ipAddr, m_phyPath, m_engName, m_nodeType, m_port, this);
                     m_dataBuff = null; m_dataBuffLen = 0; m_expDataBuffLen = 0;
                     m_isBuffNew = true; m_dataRecvTov = 10;
                     m_socketSession.BeginReceive(m_socketBuffer, 0, m_socketBuffer.Length, SocketFlags.None, m_pfnCallBack, theState);
