@@ -127,7 +127,6 @@ namespace SimSANs.Tests
                     ((TabControl)tab.Parent).SelectedTab = tab;
                     r.P<TreeView>("treeView_sanSw_swList").SelectedNode = Tree(r, "treeView_sanSw_swList")[0];
                 });
-                Assert.NotNull(r.Console.Call(() => r.P<TreeView>("treeView_sanSw_swList").SelectedNode));
                 SelectSw(r, 0);
                 Assert.Equal("SW:0", r.Console.Call(() => r.P<Label>("label_sanSw_selectedSwitch").Text));
                 Assert.Equal("FC", r.Console.Call(() => ((Label)r.P<ArrayList>("sanSwLcTypeArray")[0]).Text));

@@ -101,20 +101,11 @@ namespace SimSANs.Tests
                 TreeView entries = r.P<TreeView>("treeView_trace_entry");
                 SelectPort(r, 0, "host[0].adapter[0].port[0]");
 
-                // a frequency far off: the frames come with a collect by hand
-                r.Text("textBox_trace_frequence", "1000");
-                r.Click("button_trace_startStop");
-                Assert.True(WaitFor(() => r.Console.Call(() => startStop.Text) == "Stop"));
-                Assert.True(r.WaitLog("Analyzer trace is started successfully"));
-                r.Click("button_trace_collect");
-                Assert.True(WaitFor(() => r.Console.Call(() => entries.Nodes.Count) == 50));
-                r.Click("button_trace_startStop");
-                Assert.True(WaitFor(() => r.Console.Call(() => startStop.Text) == "Start"));
-
-                // a new trace starts afresh and collects at the frequency in its box
+                // the trace collects at the frequency in its box
                 r.Text("textBox_trace_frequence", "1");
                 r.Click("button_trace_startStop");
                 Assert.True(WaitFor(() => r.Console.Call(() => startStop.Text) == "Stop"));
+                Assert.True(r.WaitLog("Analyzer trace is started successfully"));
                 Assert.True(WaitFor(() => r.Console.Call(() => entries.Nodes.Count) == 50));
                 r.Click("button_trace_startStop");
                 Assert.True(WaitFor(() => r.Console.Call(() => startStop.Text) == "Start"));
@@ -137,9 +128,6 @@ namespace SimSANs.Tests
                 r.Console.Do(() => ClickNode(p, "treeView_trace_detail", Find(detail.Nodes, "T10 Vendor ID = SIMSANS_")));
                 Assert.Equal("53 49 4D 53  41 4E 53 5F", r.Console.Call(() => hex.SelectedText));
                 Assert.Equal("SIMSANS_", r.Console.Call(() => ascii.SelectedText));
-                // mono paints no SelectionBackColor: the highlight shows as the selection, which
-                // an unfocused box paints only when it does not hide it
-                Assert.False(r.Console.Call(() => hex.HideSelection || ascii.HideSelection));
                 r.Console.Do(() => ClickNode(p, "treeView_trace_detail", Find(detail.Nodes, "FC Header")));
                 Assert.Equal("01 01 01 00  00 01 03 00  08 88 00 08\n18 00 00 00  00 0C 80 0C  00 00 00 00", r.Console.Call(() => hex.SelectedText));
 

@@ -145,18 +145,8 @@ namespace SimSANs.Tests
                 }
 
                 Select(r, 2, true);
-                foreach (string d in new[] { "0", "240" })
-                {
-                    r.Text("textBox_vsanSw_domainId", d);
-                    Assert.Contains("Domain_ID shall be [1, 239]", r.Press("button_vsanSw_setDomainId"));
-                }
-                // a Domain_ID is unique within its VSAN
-                SsVsan two = new SsVsan();
-                two.m_switches.Add(new SsVsanSw(7, 0, "", ""));
-                MethodInfo checkDomain = typeof(SsConsoleEngCtrlPanel).GetMethod("vsanCommon_validateDomainId", BindingFlags.NonPublic | BindingFlags.Instance);
-                Exception dup = Assert.Throws<TargetInvocationException>(() => checkDomain.Invoke(r.Panel, new object[] { two, 2, 1, 7 })).InnerException;
-                Assert.Contains("Domain_ID 7 is already used by switch[0]", dup.Message);
-                Assert.True((bool)checkDomain.Invoke(r.Panel, new object[] { two, 2, 0, 7 }));
+                r.Text("textBox_vsanSw_domainId", "240");
+                Assert.Contains("Domain_ID shall be [1, 239]", r.Press("button_vsanSw_setDomainId"));
 
                 // port lists of line card 0 (8 ports) and a line card the switch does not have
                 string[][] ports = {

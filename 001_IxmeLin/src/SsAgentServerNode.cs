@@ -470,6 +470,7 @@ namespace IxmeLin
         }
 
         private delegate void _ssSetEngNodeTextCallback(SsEngineNode engNode, uint engineState, String owner);
+        private delegate void _ssNotifyEngineStateChangeCallback();
 
         private void _ssSetEngNodeText(SsEngineNode engNode, uint engineState, String owner)
         {
@@ -561,7 +562,7 @@ namespace IxmeLin
                 res = true;
                 if (engNode.m_engCtrlPanel != null)
                 {
-                    engNode.m_engCtrlPanel.BeginInvoke(new MethodInvoker(engNode.m_engCtrlPanel.ssNotifyEngineStateChange));
+                    engNode.m_engCtrlPanel.BeginInvoke(new _ssNotifyEngineStateChangeCallback(engNode.m_engCtrlPanel.ssNotifyEngineStateChange));
                 }
                 engNode.m_ecpAccessLock.ReleaseMutex();
                 res = false;

@@ -104,12 +104,14 @@ namespace IxmeLin
 
 
 
+        // One generator serves every draw: generators created in the same clock tick repeat each
+        // other's numbers, and a retry after a duplicate would draw it again.
+        private System.Random m_sanSwAddrBaseRand = new System.Random();
+
         /// <summary>
         /// Draws from [0x010100, 0xEFEF00); the upper bound is exclusive. The caller clears the low
-        /// 12 bits. One generator serves every draw: generators created in the same clock tick
-        /// repeat each other's numbers, and a retry after a duplicate would draw it again.
+        /// 12 bits.
         /// </summary>
-        private System.Random m_sanSwAddrBaseRand = new System.Random();
         private int sanSwCommon_genNewAddrBase()
         {
             int newNum = m_sanSwAddrBaseRand.Next(0x010100, 0xEFEF00);

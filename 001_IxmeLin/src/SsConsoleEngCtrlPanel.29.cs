@@ -116,7 +116,7 @@ namespace IxmeLin
                 SsPacket req = new SsPacket(
                     newCmndId,
                     cmndType,
-                    1,
+                    flagType,
                     SsConst.CONN_TYPE_CON2AGENT,
                     m_engNode.m_servNode.m_localConsoleClientId,
                     m_engNode.m_engineId,
@@ -226,7 +226,7 @@ namespace IxmeLin
                 SsPacket req = new SsPacket(
                     newCmndId,
                     cmndType,
-                    1,
+                    flagType,
                     SsConst.CONN_TYPE_CON2AGENT,
                     m_engNode.m_servNode.m_localConsoleClientId,
                     m_engNode.m_engineId,
@@ -393,7 +393,7 @@ namespace IxmeLin
                 SsPacket req = new SsPacket(
                     newCmndId,
                     cmndType,
-                    1,
+                    flagType,
                     SsConst.CONN_TYPE_CON2AGENT,
                     m_engNode.m_servNode.m_localConsoleClientId,
                     m_engNode.m_engineId,

@@ -15,8 +15,6 @@ namespace IxmeLin
 
     /// <summary>
     /// Node kinds of SsOneNode.m_nodeType / SsSanNodeTreeNode.m_sanNodeEntityType (1 host, 2 storage).
-    /// SsConsoleEngCtrlPanel.13.cs uses this class unqualified without a using of SimSANs_v4_Common, so
-    /// it lives in namespace IxmeLin.
     /// </summary>
     public static class SsDefsCompv4
     {
@@ -75,7 +73,7 @@ namespace IxmeLin
     }
 
     //--------------------------------
-    // SsPacket slot values of the fast commit requests (SsConsoleEngCtrlPanel.20.cs):
+    // SsPacket slot values of the fast commit requests:
     //   new SsPacket(cmndId, PACKET_TYPE (cmndCode), PACKET_STATUS (flags), *_SUB_TYPE (connType),
     //                conClientId, engClientId, COMMND_STATUS.CMND_STATUS_NONE (timeout),
     //                COMMND_IOSTATE (cmndSrc))
@@ -133,7 +131,7 @@ namespace IxmeLin
     {
         NONE   = SsConst.ENTITY_TYPE_NONE,
         DEVICE = SsConst.ENTITY_TYPE_DEV,
-        // the server (host): its ports get the HOST symbolic names and host mx ids (12.cs)
+        // the server (host): its ports get the HOST symbolic names and host mx ids
         SW     = SsConst.ENTITY_TYPE_HOST
     }
 
@@ -328,8 +326,8 @@ namespace IxmeLin
 
         //--------------------------------
         // SsSanSwCommonNode types (SAN switch tab); switch items and port items share one value
-        // space (1-6, 33-35, 40, 41, 45 switch; 7-31, 36-39 port). The rest are in
-        // SsConsoleEngCtrlPanel.4.cs and .7.cs.
+        // space (1-6, 33-35, 40, 41, 45 switch; 7-31, 36-39 port). The rest are members of the
+        // panel class.
         //--------------------------------
         public const int SANSW_NODE_TYPE_PORT_MACMTU         = 20;
         public const int SANSW_NODE_TYPE_PORT_ADJ_MXID       = 25;
@@ -397,8 +395,8 @@ namespace IxmeLin
         public const int TRACE_FCP4_DATA_INQ_VPD_PAGE_83_IDEN_SIX   = 6;
 
         //--------------------------------
-        // Def for SsTraceItemNode types (trace detail view). The rest are in
-        // SsConsoleEngCtrlPanel.4.cs and .7.cs; literals in use: 1000 FC payload, 2000 ELS command
+        // Def for SsTraceItemNode types (trace detail view). The rest are members of the panel
+        // class; literals in use: 1000 FC payload, 2000 ELS command
         // code, 3000-3008 CT header, 6000/6001 Ethernet title / destination MAC.
         //--------------------------------
         public const int TRACE_ITEM_TYPE_NONE     = 0;

@@ -218,7 +218,6 @@ namespace IxmeLin
             this.button_trace_load = new System.Windows.Forms.Button();
             this.button_trace_save = new System.Windows.Forms.Button();
             this.button_trace_saveWireshark = new System.Windows.Forms.Button();
-            this.button_trace_collect = new System.Windows.Forms.Button();
             this.groupBox_trace_entry = new System.Windows.Forms.GroupBox();
             this.treeView_trace_entry = new System.Windows.Forms.TreeView();
             this.groupBox_trace_detail = new System.Windows.Forms.GroupBox();
@@ -2313,7 +2312,6 @@ namespace IxmeLin
             this.groupBox_trace_ctrl.Controls.Add(this.button_trace_load);
             this.groupBox_trace_ctrl.Controls.Add(this.button_trace_save);
             this.groupBox_trace_ctrl.Controls.Add(this.button_trace_saveWireshark);
-            this.groupBox_trace_ctrl.Controls.Add(this.button_trace_collect);
             this.groupBox_trace_ctrl.Location = new System.Drawing.Point(8, 8);
             this.groupBox_trace_ctrl.Name = "groupBox_trace_ctrl";
             this.groupBox_trace_ctrl.Size = new System.Drawing.Size(1176, 56);
@@ -2388,15 +2386,6 @@ namespace IxmeLin
             this.button_trace_saveWireshark.TabIndex = 185;
             this.button_trace_saveWireshark.Text = "Save for Wireshark";
             this.button_trace_saveWireshark.Click += new System.EventHandler(this.button_trace_saveWireshark_Click);
-            // 
-            // button_trace_collect
-            // 
-            this.button_trace_collect.Location = new System.Drawing.Point(1006, 19);
-            this.button_trace_collect.Name = "button_trace_collect";
-            this.button_trace_collect.Size = new System.Drawing.Size(100, 25);
-            this.button_trace_collect.TabIndex = 186;
-            this.button_trace_collect.Text = "Collect";
-            this.button_trace_collect.Click += new System.EventHandler(this.button_trace_collect_Click);
             // 
             // groupBox_trace_entry
             // 
@@ -3659,7 +3648,6 @@ namespace IxmeLin
         private System.Windows.Forms.Button button_trace_load;
         private System.Windows.Forms.Button button_trace_save;
         private System.Windows.Forms.Button button_trace_saveWireshark;
-        private System.Windows.Forms.Button button_trace_collect;
         private System.Windows.Forms.GroupBox groupBox_trace_entry;
         private System.Windows.Forms.TreeView treeView_trace_entry;
         private System.Windows.Forms.GroupBox groupBox_trace_detail;

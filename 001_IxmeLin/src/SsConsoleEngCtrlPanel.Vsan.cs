@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
@@ -66,28 +66,36 @@ namespace IxmeLin
             treeView_vsan.Nodes.Clear();
 
             // The VSANs are shown in index order (the order of vsans.conf, default VSAN last).
-            List<SsVsan> vsanList = new List<SsVsan>();
-            // Every switch any VSAN knows of (the default VSAN holds all of them)
-            List<int> swIdxList = new List<int>();
+            ArrayList vsanList = new ArrayList();
+            // Every switch any VSAN knows of (the default VSAN holds all of them), in index order
+            ArrayList swIdxList = new ArrayList();
             for (int i = 0; i < vsanData.m_vsanDb.Count; i++)
             {
                 SsVsan vsan = (SsVsan)vsanData.m_vsanDb[i];
-                vsanList.Add(vsan);
+                int pos = 0;
+                while ((pos < vsanList.Count) && (((SsVsan)vsanList[pos]).m_vsanIdx <= vsan.m_vsanIdx))
+                {
+                    pos++;
+                }
+                vsanList.Insert(pos, vsan);
                 for (int j = 0; j < vsan.m_switches.Count; j++)
                 {
                     int swIdx = (int)((SsVsanSw)vsan.m_switches[j]).m_swIdx;
                     if (!swIdxList.Contains(swIdx))
                     {
-                        swIdxList.Add(swIdx);
+                        pos = 0;
+                        while ((pos < swIdxList.Count) && ((int)swIdxList[pos] < swIdx))
+                        {
+                            pos++;
+                        }
+                        swIdxList.Insert(pos, swIdx);
                     }
                 }
             }
-            vsanList.Sort(delegate (SsVsan a, SsVsan b) { return a.m_vsanIdx.CompareTo(b.m_vsanIdx); });
-            swIdxList.Sort();
 
             for (int i = 0; i < vsanList.Count; i++)
             {
-                SsVsan vsan = vsanList[i];
+                SsVsan vsan = (SsVsan)vsanList[i];
                 m_writeLog("Adding VSAN " + vsan.m_vsanId + " (VLAN " + vsan.m_vlanId + ")", 0);
 
                 SsVsanNode vsanNode = new SsVsanNode(vsanLoad_getVsanText(vsan), SsVsanNode.VsanNodeTypes.VSAN, vsan.m_vsanId, -1, -1);
@@ -97,8 +105,9 @@ namespace IxmeLin
 
                 for (int j = 0; j < swIdxList.Count; j++)
                 {
-                    SsVsanSw vsanSw = vsanCommon_getVsanSwByIdx(vsan, swIdxList[j]);
-                    SsVsanNode swNode = new SsVsanNode(vsanLoad_getVsanSwText(swIdxList[j], vsanSw), SsVsanNode.VsanNodeTypes.SWITCH, vsan.m_vsanId, swIdxList[j], -1);
+                    int swIdx = (int)swIdxList[j];
+                    SsVsanSw vsanSw = vsanCommon_getVsanSwByIdx(vsan, swIdx);
+                    SsVsanNode swNode = new SsVsanNode(vsanLoad_getVsanSwText(swIdx, vsanSw), SsVsanNode.VsanNodeTypes.SWITCH, vsan.m_vsanId, swIdx, -1);
                     vsanNode.Nodes.Add(swNode);
                 }
 
@@ -125,23 +134,29 @@ namespace IxmeLin
         /// </summary>
         private string vsanLoad_getModPortListText(SsVsanSwMod vsanSwMod)
         {
-            List<int> ports = new List<int>();
+            // the port indexes in order
+            ArrayList ports = new ArrayList();
             for (int i = 0; i < vsanSwMod.m_ports.Count; i++)
             {
-                ports.Add((int)((SsVsanSwModPort)vsanSwMod.m_ports[i]).m_portIdx);
+                int portIdx = (int)((SsVsanSwModPort)vsanSwMod.m_ports[i]).m_portIdx;
+                int pos = 0;
+                while ((pos < ports.Count) && ((int)ports[pos] <= portIdx))
+                {
+                    pos++;
+                }
+                ports.Insert(pos, portIdx);
             }
-            ports.Sort();
 
             string portList = "";
             int k = 0;
             while (k < ports.Count)
             {
-                int first = ports[k];
+                int first = (int)ports[k];
                 int last = first;
-                while (k + 1 < ports.Count && ports[k + 1] <= last + 1)
+                while (k + 1 < ports.Count && (int)ports[k + 1] <= last + 1)
                 {
                     k++;
-                    last = ports[k];
+                    last = (int)ports[k];
                 }
                 k++;
 
@@ -315,19 +330,9 @@ namespace IxmeLin
                 for (int j = 0; j < vsanSw.m_mods.Count; j++)
                 {
                     SsVsanSwMod vsanSwMod = (SsVsanSwMod)vsanSw.m_mods[j];
-                    if (vsanSwMod.m_modIdx >= 8)
-                    {
-                        continue;
-                    }
-
                     for (int k = 0; k < vsanSwMod.m_ports.Count; k++)
                     {
                         SsVsanSwModPort port = (SsVsanSwModPort)vsanSwMod.m_ports[k];
-                        if (port.m_portIdx >= 64)
-                        {
-                            continue;
-                        }
-
                         int phyIdx = (int)vsanSwMod.m_modIdx * 64 + (int)port.m_portIdx;
                         Panel panel = (Panel)vsanSwPortArray[vsanSwPortPhy2Gui[phyIdx]];
                         if (vsan.m_vsanId == selectedVsan)

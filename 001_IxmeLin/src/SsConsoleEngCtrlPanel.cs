@@ -649,18 +649,6 @@ namespace IxmeLin
             }
         }
 
-        /// <summary>
-        /// Collects on demand, as the worker thread does each time the frequency count runs out;
-        /// the count starts again from here. Failures are logged by the command's issuer.
-        /// </summary>
-        private void button_trace_collect_Click(object sender, EventArgs e)
-        {
-            m_traceAccessLock.WaitOne();
-            traceCommon_issueCollectTraceCmnd();
-            m_currFreqCnt = m_traceFrequency;
-            m_traceAccessLock.ReleaseMutex();
-        }
-
         private void button_trace_startStop_Click(object sender, EventArgs e)
         {
             MethodBase methodName = MethodBase.GetCurrentMethod();

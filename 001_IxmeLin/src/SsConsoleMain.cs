@@ -39,12 +39,6 @@ namespace IxmeLin
                 }
 
                 //
-                // The agent server nodes and the engine control panels update tree nodes and
-                // panel controls from their socket threads.
-                //
-                Control.CheckForIllegalCrossThreadCalls = false;
-
-                //
                 // Otherwise we can go ahead and create the application
                 // objects and run the message loop.
                 //

@@ -165,13 +165,11 @@ namespace IxmeLin
     /// </summary>
     public class SsTraceItemNode : TreeNode
     {
-        public int m_itemType;
         public int m_itemOffset;
         public int m_itemByteLen;
 
         public SsTraceItemNode(int itemType, int itemOffset, int itemByteLen)
         {
-            m_itemType = itemType;
             m_itemOffset = itemOffset;
             m_itemByteLen = itemByteLen;
         }
@@ -186,8 +184,6 @@ namespace IxmeLin
     {
         public uint m_index;
         public uint m_deviceId;
-        // 1 for every item the files create; not read back
-        public uint m_ioStatsState;
         public uint m_ioStatsNodeType;
         public SsDevIoStatsNode m_parentNode;
 
@@ -195,7 +191,6 @@ namespace IxmeLin
         {
             m_index = index;
             m_deviceId = deviceId;
-            m_ioStatsState = ioStatsState;
             m_ioStatsNodeType = ioStatsNodeType;
             m_parentNode = parentNode;
         }
@@ -252,7 +247,7 @@ namespace IxmeLin
         private Label m_titleLabel;
         private ProgressBar m_progressBar;
         private Thread m_workerThreadHandle = null;
-        private volatile bool m_workerThreadActive = false;
+        private bool m_workerThreadActive = false;
 
         private delegate void _stepProgressCallback();
 

@@ -105,6 +105,9 @@ namespace SimSANs_v4_MgmtAgent
       }
     } //  End of m_stopTimer
 
+    private delegate void ssUpdateEngNodeTextCallback();
+    private delegate void ssUpdateConNodeTextCallback();
+
     /*
      * This method is called when engState or engOwner is changed.
      */
@@ -113,7 +116,7 @@ namespace SimSANs_v4_MgmtAgent
       // Called from socket and timer threads: the tree is only written on its own thread
       if ((this.TreeView != null) && this.TreeView.InvokeRequired)
       {
-        this.TreeView.BeginInvoke(new MethodInvoker(ssUpdateEngNodeText));
+        this.TreeView.BeginInvoke(new ssUpdateEngNodeTextCallback(ssUpdateEngNodeText));
         return;
       }
       string strEngOwnerId = "----";
@@ -150,7 +153,7 @@ namespace SimSANs_v4_MgmtAgent
     {
       if ((this.TreeView != null) && this.TreeView.InvokeRequired)
       {
-        this.TreeView.BeginInvoke(new MethodInvoker(ssUpdateConNodeText));
+        this.TreeView.BeginInvoke(new ssUpdateConNodeTextCallback(ssUpdateConNodeText));
         return;
       }
       this.Text = "x  " + string.Format("{0,-32:D}", m_ipAddr.ToString()) + m_clientId.ToString("X4") + "        " + m_phyPath;

@@ -1,5 +1,3 @@
-using System;
-
 namespace SimSANs_v4_Common
 {
     /// <summary>
@@ -100,6 +98,9 @@ namespace SimSANs_v4_Common
     public static class SsEnums
     {
         // SsOneNode.m_nodeType: the agent loads hosts as 1
-        public enum sanNodeType : uint { Server = 1 }
+        public enum sanNodeType : uint
+        {
+            Server = 1
+        }
     }
 }

@@ -5,7 +5,11 @@ using System.Reflection;
 
 namespace SimSANs_v4_Common
 {
-    public enum E_SS_YES_NO : uint { ssNo = 0, ssYes = 1 }
+    public enum E_SS_YES_NO : uint
+    {
+        ssNo = 0,
+        ssYes = 1
+    }
 
     /// <summary>
     /// Fixed header sizes of the VSAN switch module records in this file.
