@@ -107,18 +107,16 @@ namespace IxmeLin
                 m_logMessage = logMessage + m_logMessage;
                 m_logToShow = logMessage + m_logToShow;
 
-                // the box is only written on its own thread, once for all the lines logged
-                // while a refresh is queued
-                bool isLogShowQueued = m_isLogShowPending;
-                m_isLogShowPending = true;
-
                 m_logAccessLock.ReleaseMutex();
                 isLogLockAcquired = false;
 
+                // the box is only written on its own thread, once for all the lines logged
+                // while a refresh is queued
                 if (this.InvokeRequired)
                 {
-                    if (!isLogShowQueued)
+                    if (!m_isLogShowPending)
                     {
+                        m_isLogShowPending = true;
                         this.BeginInvoke(new _ssShowLogCallback(_ssShowLog));
                     }
                 }
@@ -138,7 +136,7 @@ namespace IxmeLin
         }
 
         // lines logged and not shown yet (newest first), and whether the box is to be emptied
-        // first; both are kept under the log lock
+        // first; both are kept under the log lock, as is the reset of the pending refresh
         private String m_logToShow = "";
         private bool m_isLogShowCleared = false;
         private bool m_isLogShowPending = false;
