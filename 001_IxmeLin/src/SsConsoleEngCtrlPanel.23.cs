@@ -975,7 +975,7 @@ namespace IxmeLin
 
             // The button stays disabled until the collection completes, so no second request is
             // sent while one is in flight.
-            button_node_ioStats_load.Enabled = false;
+            ioStatsEnableLoadButton(false);
 
             try
             {
@@ -1056,7 +1056,7 @@ namespace IxmeLin
 
                 if(m_isIoStatsAutoRefreshOn == false )
                 {
-                    button_node_ioStats_load.Enabled = true;
+                    ioStatsEnableLoadButton(true);
                 }
 
                 if (m_isIoStatsAutoRefreshOn != false )
@@ -1069,6 +1069,22 @@ namespace IxmeLin
                     // mutex and show it to the user.
                     throw new Exception(exc.Message);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The auto refresh issues the collection from the worker thread: the load button is set on
+        /// the panel's own thread.
+        /// </summary>
+        private void ioStatsEnableLoadButton(bool isEnabled)
+        {
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new _enableIoStatsLoadCallback(ioStatsEnableLoadButton), isEnabled);
+            }
+            else
+            {
+                button_node_ioStats_load.Enabled = isEnabled;
             }
         }
 

@@ -612,6 +612,8 @@ namespace IxmeLin
         private delegate void _refreshTracePortSelection(Boolean isLoad);
         private delegate void _collectTraceCallback(SsCollectTrace collectTraceHdr);
         private delegate void _collectIoStatsCallback(SsGetDevIoStatsHdr collectIoStatsHdr);
+        private delegate void _enableIoStatsLoadCallback(bool isEnabled);
+        private delegate void _startWorkerThreadCallback();
 
         //--------------------------------
         // Engine control and panel-wide state
@@ -866,7 +868,7 @@ namespace IxmeLin
         }
 
         /// <summary>
-        /// Starts the 1 s timer and the worker thread once the window handle exists.
+        /// Starts the 1 s timer, and the worker thread once the window is up.
         /// </summary>
         private void SsConsoleEngCtrlPanel_Load(object sender, EventArgs e)
         {
@@ -881,17 +883,25 @@ namespace IxmeLin
 
                 if (m_workerThreadHandle == null)
                 {
-                    // A background thread, so a panel closed before the worker marked itself
-                    // active does not keep the process alive.
-                    m_workerThreadHandle = new Thread(m_workerThread);
-                    m_workerThreadHandle.IsBackground = true;
-                    m_workerThreadHandle.Start();
+                    // Load runs while the window handle is still being made, and until that ends
+                    // InvokeRequired answers false on every thread: a worker started here would
+                    // write its first log line into the log box from its own thread.
+                    this.BeginInvoke(new _startWorkerThreadCallback(_startWorkerThread));
                 }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(mb.Name + " : " + ex.Message);
             }
+        }
+
+        private void _startWorkerThread()
+        {
+            // A background thread, so a panel closed before the worker marked itself active does
+            // not keep the process alive.
+            m_workerThreadHandle = new Thread(m_workerThread);
+            m_workerThreadHandle.IsBackground = true;
+            m_workerThreadHandle.Start();
         }
     }
 }
