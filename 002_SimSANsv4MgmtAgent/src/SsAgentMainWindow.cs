@@ -257,7 +257,7 @@ namespace SimSANs_v4_MgmtAgent
                     endNode.m_stopTimer();
                     // The break follows the removal at once, so enumeration never continues over
                     // the changed collection.
-                    m_consoleRootNode.Nodes.Remove(endNode);
+                    ssRemoveNode(m_consoleRootNode, endNode);
                     break;
                 }
             }//foreach
@@ -284,7 +284,7 @@ namespace SimSANs_v4_MgmtAgent
                     engOwner = endNode.m_engOwner;
                     engOwnerId = endNode.m_engOwnerId;
                     endNode.m_stopTimer();
-                    m_engineRootNode.Nodes.Remove(endNode);
+                    ssRemoveNode(m_engineRootNode, endNode);
                     break;
                 }
             }//foreach
@@ -391,6 +391,7 @@ namespace SimSANs_v4_MgmtAgent
 
 
         private delegate void ssAddNodeCallback(bool isConsole, SsClientNode clientNode);
+        private delegate void ssRemoveNodeCallback(TreeNode rootNode, SsClientNode clientNode);
 
         // get unused consoleClientId
         private uint _ssGetConsoleClientId(int type)
@@ -534,6 +535,27 @@ namespace SimSANs_v4_MgmtAgent
                 _ssAddNode(isConsole, clientNode);
             }
         }// ssAddNode
+
+        private void _ssRemoveNode(TreeNode rootNode, SsClientNode clientNode)
+        {
+            rootNode.Nodes.Remove(clientNode);
+        }// _ssRemoveNode
+
+        // Removes a node from the tree on the tree's own thread; a login thread waits for it as it
+        // waits for the add
+        private void ssRemoveNode(TreeNode rootNode, SsClientNode clientNode)
+        {
+            if (this.InvokeRequired)
+            {
+                IAsyncResult removed = this.BeginInvoke(new ssRemoveNodeCallback(_ssRemoveNode),
+                    new object[] {rootNode, clientNode});
+                removed.AsyncWaitHandle.WaitOne(2000);
+            }
+            else
+            {
+                _ssRemoveNode(rootNode, clientNode);
+            }
+        }// ssRemoveNode
 
         // Public function to remove the temp node
         public void ssRemoveTempNode(SsClientNode clientNode)
