@@ -204,11 +204,13 @@ namespace IxmeLin
         {
             MethodBase m = MethodInfo.GetCurrentMethod();
             String m_cName = "(" + m.Name + ") >> ";
+            SsAgentServerNode agentObj = null;
+            bool cmndQueAcc = false;
             try
             {
                 ArrayList engCtrlRespQueue = new ArrayList();
-                SsAgentServerNode agentObj = (SsAgentServerNode)data;
-                bool cmndQueAcc = agentObj.m_sessCtrl.m_acquireCmndQueueAccessLock();
+                agentObj = (SsAgentServerNode)data;
+                cmndQueAcc = agentObj.m_sessCtrl.m_acquireCmndQueueAccessLock();
                 if (cmndQueAcc == true)
                 {
                     String logMessage = "";
@@ -222,6 +224,7 @@ namespace IxmeLin
                     }
                 }
                 agentObj.m_sessCtrl.m_releaseCmndQueueAccessLock(cmndQueAcc);
+                cmndQueAcc = false;
 
                 agentObj.m_cleanupEngCtrlTimeoutCmnds(engCtrlRespQueue);
 
@@ -251,7 +254,11 @@ namespace IxmeLin
             }
             catch (Exception e)
             {
-                throw new Exception(m_cName + e.Message);
+                Debugger.Log(0, "1", "\n" + m_cName + e.Message + "\n");
+                if (agentObj != null)
+                {
+                    agentObj.m_sessCtrl.m_releaseCmndQueueAccessLock(cmndQueAcc);
+                }
             }
         }
 
@@ -2487,6 +2494,7 @@ namespace IxmeLin
                                 m_socketSession);
                         }
                         m_sessCtrl.m_releaseCmndQueueAccessLock(cmndQueAcc);
+                        cmndQueAcc = false;
                     }
 
                     if (sessHdr.m_signature == SsSession.SIGNATURE)
@@ -2552,6 +2560,8 @@ namespace IxmeLin
                     // zero bytes: the agent closed the connection
                     throw new SocketException((int)SocketError.ConnectionReset);
                 }
+                // data arrived: the receive timeout counts again from its start
+                agentObj.m_dataRecvTov = 10;
 
                 if (agentObj.m_isBuffNew == true)
                 {
