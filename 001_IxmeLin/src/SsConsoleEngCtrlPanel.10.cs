@@ -330,18 +330,24 @@ namespace IxmeLin
 			// Holding the mutex keeps other users of the node data from seeing the old tree mixed
 			// with new data.
 			m_nodeAccessLock.WaitOne();
-			m_outstdSaveFlags &= uint.MaxValue;
-			// The GUI is reset before the new data is assigned, so the tree starts empty before
-			// entries are added.
-			nodeCommon_initSanNodeGui();
-			m_nodeData = loadEngHdr.m_nodeData;
-			// The copy is taken before the tree is built. It therefore lacks the port link fields
-			// and backend name changes that nodeLoad_loadSanNodeList writes into m_nodeData.
-			m_nodeDataCopy = (SsAllSanNodes)m_nodeData.Clone();
-			// Undo state from the previous data set no longer applies, so it is dropped.
-			m_nodeUndoDataCopy = null;
-			nodeLoad_loadSanNodeList(m_nodeData);
-			m_nodeAccessLock.ReleaseMutex();
+			try
+			{
+				m_outstdSaveFlags &= uint.MaxValue;
+				// The GUI is reset before the new data is assigned, so the tree starts empty before
+				// entries are added.
+				nodeCommon_initSanNodeGui();
+				m_nodeData = loadEngHdr.m_nodeData;
+				// The copy is taken before the tree is built. It therefore lacks the port link fields
+				// and backend name changes that nodeLoad_loadSanNodeList writes into m_nodeData.
+				m_nodeDataCopy = (SsAllSanNodes)m_nodeData.Clone();
+				// Undo state from the previous data set no longer applies, so it is dropped.
+				m_nodeUndoDataCopy = null;
+				nodeLoad_loadSanNodeList(m_nodeData);
+			}
+			finally
+			{
+				m_nodeAccessLock.ReleaseMutex();
+			}
 			#endregion "Node Data Gui Initalization"
 		}
 		#endregion "Node data load"
