@@ -372,8 +372,12 @@ namespace IxmeLin
                         throw new Exception(action);
                     }
 
-                    // Unlike the other lists, the backend lists are walked by the live data's
-                    // count and have no count comparison before the loop.
+                    // Like the other lists, the backend counts are compared before the loop.
+                    if (aNode.m_backends.Count != aNode_.m_backends.Count)
+                    {
+                        throw new Exception(action);
+                    }
+
                     for (int j = 0; j < aNode.m_backends.Count; j++)
                     {
                         SsOneNodeBackend be = (SsOneNodeBackend)aNode.m_backends[j];
