@@ -344,6 +344,9 @@ namespace IxmeLin
                     m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(isCmndQueLocked);
                 }
 
+                m_currFastCommitCmnd = 0;
+                m_fastCommitOn = false;
+
                 // Only the message is kept when rethrowing; the caller shows it in a MessageBox.
                 throw new System.Exception(ex.Message);
             }
@@ -765,6 +768,9 @@ namespace IxmeLin
                 {
                     m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(isCmndQueLocked);
                 }
+
+                m_currFastCommitCmnd = 0;
+                m_fastCommitOn = false;
 
                 throw new System.Exception(ex.Message);
             }
