@@ -239,7 +239,7 @@ namespace IxmeLin
         swNode.m_edtov = (int)sw.m_edtov;
         swNode.m_ratov = (int)sw.m_ratov;
         swNode.m_lcCnt = (int)sw.m_swModCnt;
-        swNode.m_lcPortCnt = (int)sw.m_swModCpuCnt;
+        swNode.m_lcPortCnt = (int)sw.m_swModPortCnt;
         swNode.m_alias = SsConst.ssByteArrayToString(sw.m_alias, (int)sw.m_aliasLen);
         if (swNode.m_isPowerOn) { swNode.Text = "o switch[" + swNode.m_sanSwIdx + "]"; }
         else { swNode.Text = "x switch[" + swNode.m_sanSwIdx + "]"; }
