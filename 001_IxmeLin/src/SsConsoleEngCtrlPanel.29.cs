@@ -275,7 +275,7 @@ namespace IxmeLin
             else
             {
                 // On failure the refresh button is re-enabled here; on success it is re-enabled
-                // only by _ssLoadBackupConfigList, after the list is filled.
+                // once the list is updated.
                 button_ECP_refreshBackupConfigList.Enabled = true;
                 m_writeLog(
                     "Failed to load backup config list (" + 
@@ -301,6 +301,12 @@ namespace IxmeLin
                 // BeginInvoke queues the list update on the form's UI thread and returns without
                 // waiting, so the combo box is filled after this method returns.
                 this.BeginInvoke(fa, new object[1] { loadBakConfHdr });
+            }
+            else
+            {
+                // no payload: no backup config
+                comboBox_ECP_backupConfigList.Items.Clear();
+                button_ECP_refreshBackupConfigList.Enabled = true;
             }
         }
         private void _ssLoadBackupConfigList(SimSANs_v4_Common.SsLoadBackupConfigs loadBakConfHdr)
