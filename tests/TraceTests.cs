@@ -238,6 +238,9 @@ namespace SimSANs.Tests
                 Assert.Equal(new[] { "Returned Logical Block Address = 0x013FFFFF", "Logical Block Length = 0x00000200" }, Children(p, t, "SCSI Read Capacity (10) Data"));
                 t = Decode(p, Fc(SsConst.TRACE_CMND_CODE_FCP_DATA, SsConst.TRACE_CMND_CODE_RPT_LUNS, FcpRsp, "00000008 00000000 0003000000000000"));
                 Assert.Equal(new[] { "LUN List Length = 8", "Logical Unit Number = 0x0003" }, Children(p, t, "SCSI Report LUN Data"));
+                // a list longer than the captured data shows the entries that were captured
+                t = Decode(p, Fc(SsConst.TRACE_CMND_CODE_FCP_DATA, SsConst.TRACE_CMND_CODE_RPT_LUNS, FcpRsp, "00000010 00000000 0003000000000000"));
+                Assert.Equal(new[] { "LUN List Length = 16", "Logical Unit Number = 0x0003" }, Children(p, t, "SCSI Report LUN Data"));
                 t = Decode(p, Fc(SsConst.TRACE_CMND_CODE_FCP_DATA, SsConst.TRACE_CMND_CODE_INQ_STD, FcpRsp, "000005121F000002 53494D53414E535F 5649525455414C5F4449534B5F5F5F5F 30303031"));
                 Assert.Contains("Product ID = VIRTUAL_DISK____", Children(p, t, "SCSI Inquiry Data"));
 

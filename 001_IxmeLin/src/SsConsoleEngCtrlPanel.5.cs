@@ -1064,9 +1064,9 @@ namespace IxmeLin {
 						if (dwValue > 0)
 						{
 							// Integer division drops a trailing partial entry. The entry count is
-							// not checked against itemByteLen, so a list length larger than the
-							// captured data reads past the end of bData.
+							// limited to the whole entries present in the captured itemByteLen.
 							int vRemain = (int)(dwValue / 8);
+							vRemain = Math.Min(vRemain, (itemByteLen - TRACE_FCP4_DATA_RLC_REPORT_LUNS_MIN_LEN) / 8);
 
 							for (int listVal = 0; listVal < vRemain; listVal++)
 							{
