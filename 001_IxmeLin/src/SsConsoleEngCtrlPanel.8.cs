@@ -312,8 +312,8 @@ namespace IxmeLin {
 			payTitleNode.Nodes.Add(itemNode);
 
 //--- <5>
-			brOffs = (bOffs + SANSW_NODE_TYPE_PORT_DATA_RATE_CONF);
-			buffOffs = SANSW_NODE_TYPE_PORT_DATA_RATE_CONF;
+			brOffs = (bOffs + 36);
+			buffOffs = 36;
 			brBytes = 16;
 			itemNode = new SsTraceItemNode(TRACE_ITEM_TYPE_FC_ELS_LOGI_CLASS_1_TITLE, brOffs, brBytes);
 			itemNode.Text = "Class 1 Service Parameters (Not Supported)";
@@ -389,7 +389,7 @@ namespace IxmeLin {
 			bckBrBytes = 2;
 			cmnParmNode = new SsTraceItemNode(TRACE_ITEM_TYPE_FC_ELS_LOGI_C3_INIT_CLOCK, bckBrOffs, bckBrBytes);
 			cmnFeatType = "(INIT CTRL) Clock Sync ELS = ";
-			cmnParmNode.Text = cmnFeatType + ((class3SvcOpt & ENG_SAVE_OUTSTD_NODE) > 0u ? "ON" : "OFF");
+			cmnParmNode.Text = cmnFeatType + ((class3SvcOpt & 0x00000010u) > 0u ? "ON" : "OFF");
 			itemNode.Nodes.Add(cmnParmNode);
 //--- <8-1> Error Policy
 			bckBrOffs = (bOffs + 68 + 4);
