@@ -167,8 +167,8 @@ namespace IxmeLin
             {
                 this.m_writeLog("Collect sns data completed, payload " + cmnd.m_payloadLen, 0);
             }
-            // With an empty payload, the controls stay disabled, since only snsLoad_showSnsData
-            // turns them back on.
+            // With an empty payload, the controls are turned back on here, since
+            // snsLoad_showSnsData is not called.
             if (cmnd.m_payloadLen > 0)
             {
                 SsAllVsanNameServ snsData = new SsAllVsanNameServ();
@@ -181,6 +181,10 @@ namespace IxmeLin
                 this.m_snsData = snsData;
                 this.m_writeLog("Invoke callback to load sns data", 0);
                 this.BeginInvoke(new _collectSnsDataCallback(snsLoad_showSnsData));
+            }
+            else
+            {
+                snsCommon_enableDisableControls(true);
             }
         }
 
