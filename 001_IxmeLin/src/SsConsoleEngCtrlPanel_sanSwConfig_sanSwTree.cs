@@ -20,10 +20,11 @@ namespace IxmeLin
             String tempAdjLoc = "";
             UInt32 curAdjLocMxId = UInt32.MaxValue;
 
-            // The text is parsed the same way as in sanSwConfig_setPortNewAdjLoc, but without
+            // The text is parsed the same way as in sanSwConfig_setPortNewAdjLoc, including
             // stripping the rate tags, to find the ID of the peer being removed.
             if (!adjLocStr.Contains("No Connect"))
             {
+                adjLocStr = adjLocStr.Replace("FC(2G)", "").Replace("FC(4G)", "").Replace("FC(8G)", "").Replace("FCoE(10G Fibre)", "").Replace("FCoE(10G Twinax)", "");
                 if (adjLocStr.Contains("Client Host"))
                 {
                     curAdjLocEntType = 1;
