@@ -21,7 +21,15 @@ namespace SimSANs_v4_MgmtAgent
                 int cntNumOfInst = 0;
                 foreach (Process aProcess in processes)
                 {
-                    String aProgName = aProcess.Modules[0].FileName;
+                    String aProgName;
+                    try
+                    {
+                        aProgName = aProcess.Modules[0].FileName;
+                    }
+                    catch (Exception)
+                    {
+                        continue;
+                    }
                     if (aProgName == currProgName)
                     {
                         cntNumOfInst++;
