@@ -870,6 +870,7 @@ namespace SimSANs_v4_MgmtAgent
                             m_sessCtrl.m_startNextSession(m_socketSession);
                         }
                         m_sessCtrl.m_releaseCmndQueueAccessLock(doSigManOnExit);
+                        doSigManOnExit = false;
                     }
                     else if (ssSessHdr.m_signature == 1367711748u)
                     {
