@@ -42,13 +42,15 @@ namespace SimSANs_v4_MgmtAgent
       System.Reflection.MethodBase currMethod = System.Reflection.MethodInfo.GetCurrentMethod();
       string currMethodName = "(" + currMethod.Name + ") >> ";
 
+      SsClientNode node = null;
+      bool isLockAcquired = false;
       try
       {
-        SsClientNode node = (SsClientNode)data;
+        node = (SsClientNode)data;
         // The timeout checks touch the command queue, so they run only while the queue lock is
         // held; if the lock is not obtained, this tick skips them and the receive countdown below
         // still runs.
-        bool isLockAcquired = node.m_sessCtrl.m_acquireCmndQueueAccessLock();
+        isLockAcquired = node.m_sessCtrl.m_acquireCmndQueueAccessLock();
         if (true == isLockAcquired)
         {
           string timeoutMsg = "";
@@ -65,6 +67,7 @@ namespace SimSANs_v4_MgmtAgent
         // This release runs whether or not the acquire succeeded, because it is passed the acquire
         // result and is expected to act only when the lock was actually taken.
         node.m_sessCtrl.m_releaseCmndQueueAccessLock(isLockAcquired);
+        isLockAcquired = false;
 
         // The countdown runs only while m_dataRecvTov is positive; once it reaches zero, each tick
         // with m_isBuffNew still false counts as a receive timeout.
@@ -86,9 +89,13 @@ namespace SimSANs_v4_MgmtAgent
       }
       catch (Exception ex)
       {
-        // Any failure is rethrown with this method's name prefixed, so the log shows which handler
-        // failed.
-        throw new Exception(currMethodName + ex.Message);
+        // Any failure goes to the debug output with this method's name prefixed; it is not
+        // rethrown, because it would escape the thread-pool timer callback.
+        System.Diagnostics.Debugger.Log(0, "1", "\n" + currMethodName + ex.Message + "\n");
+        if (node != null)
+        {
+          node.m_sessCtrl.m_releaseCmndQueueAccessLock(isLockAcquired);
+        }
       }
     } // End of m_timer
 
