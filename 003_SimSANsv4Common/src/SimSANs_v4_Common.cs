@@ -947,8 +947,8 @@ namespace SimSANs_v4_Common
                 {
                     // Field is Coneable...
                     ICloneable obj = (ICloneable)fi.GetValue(this);
-                    // A null value in an ICloneable field makes this call throw.
-                    fields[index].SetValue(clone, obj.Clone());
+                    // A null value in an ICloneable field is copied as null.
+                    fields[index].SetValue(clone, obj == null ? null : obj.Clone());
                 }
                 else
                 {
@@ -969,10 +969,16 @@ namespace SimSANs_v4_Common
                     System.Type arrType = fields[index].FieldType.GetInterface("IList", true);
                     System.Type dicType = fields[index].FieldType.GetInterface("IDictionary", true);
                     int idx = 0;
-                    if (arrType != null)
+                    if (arrType != null && ce != null)
                     {
                         // Clonable IEnumerable for list
                         System.Collections.IList thisList = (System.Collections.IList)fields[index].GetValue(clone);
+                        if (object.ReferenceEquals(thisList, ce))
+                        {
+                            thisList = (System.Collections.IList)System.Activator.CreateInstance(thisList.GetType());
+                            foreach (object item in ce) thisList.Add(item);
+                            fields[index].SetValue(clone, thisList);
+                        }
                         foreach (object value in ce)
                         {
                             type = value.GetType().GetInterface("ICloneable", true);
@@ -987,16 +993,22 @@ namespace SimSANs_v4_Common
                             idx++;
                         }
                     }
-                    else if (dicType != null)
+                    else if (dicType != null && ce != null)
                     {
                         // Clonable IEnumerable for Dictionary
                         System.Collections.IDictionary thisDic = (System.Collections.IDictionary)fields[index].GetValue(clone);
+                        if (object.ReferenceEquals(thisDic, ce))
+                        {
+                            thisDic = (System.Collections.IDictionary)System.Activator.CreateInstance(thisDic.GetType());
+                            foreach (System.Collections.DictionaryEntry entry in (System.Collections.IDictionary)ce) thisDic.Add(entry.Key, entry.Value);
+                            fields[index].SetValue(clone, thisDic);
+                        }
                         idx = 0;
 
                         // Enumerating an IDictionary this way needs DictionaryEntry items. A
                         // generic dictionary that does not implement the non-generic IDictionary
                         // is not handled by this branch.
-                        foreach (System.Collections.DictionaryEntry kvp in ce)
+                        foreach (System.Collections.DictionaryEntry kvp in (System.Collections.IDictionary)ce)
                         {
                             type = kvp.Value.GetType().GetInterface("ICloneable", true);
                             if (type != null)
