@@ -947,6 +947,7 @@ namespace SimSANs_v4_Common
                 }
 
                 // Copy request data items
+                m_payloadSize = (uint)0;
 
                 if (m_engCmdDir == 1)
                 {
