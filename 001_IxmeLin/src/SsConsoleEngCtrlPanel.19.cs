@@ -786,6 +786,9 @@ namespace IxmeLin
                     m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(hasCmndQueueLock);
                 }
 
+                m_currFastCommitCmnd = 0;
+                m_fastCommitOn = false;
+
                 // Only the message is rethrown, so the stack trace is lost. The caller shows this
                 // text to the operator.
                 throw new Exception(excp.Message);
@@ -1149,6 +1152,9 @@ namespace IxmeLin
                 {
                     m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(hasCmndQueueLock);
                 }
+
+                m_currFastCommitCmnd = 0;
+                m_fastCommitOn = false;
 
                 throw new Exception(excp.Message);
             }

@@ -367,6 +367,9 @@ namespace IxmeLin
 					m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(getAccessLock);
 				}
 
+				m_currFastCommitCmnd = 0;
+				m_fastCommitOn = false;
+
 				throw new Exception(ex.Message);
 			}
 		}
@@ -806,6 +809,9 @@ namespace IxmeLin
 					m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(getAccessLock);
 				}
 
+				m_currFastCommitCmnd = 0;
+				m_fastCommitOn = false;
+
 				throw new Exception(ex.Message);
 			}
 		}
@@ -937,6 +943,9 @@ namespace IxmeLin
 				{
 					m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(getAccessLock);
 				}
+
+				m_currFastCommitCmnd = 0;
+				m_fastCommitOn = false;
 
 				throw new Exception(ex.Message);
 			}

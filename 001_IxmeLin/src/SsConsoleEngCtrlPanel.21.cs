@@ -309,6 +309,9 @@ namespace IxmeLin
                     m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(
                         lockTaken);
                 }
+
+                m_currFastCommitCmnd = 0;
+                m_fastCommitOn = false;
                 // Only the message is kept; the caller shows it in a message box and releases the
                 // node mutex it took.
                 throw new Exception(exception.Message);
@@ -540,6 +543,9 @@ namespace IxmeLin
                     m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(
                         lockTaken);
                 }
+
+                m_currFastCommitCmnd = 0;
+                m_fastCommitOn = false;
                 throw new Exception(exception.Message);
             }
         }
@@ -836,6 +842,9 @@ namespace IxmeLin
                     m_engNode.m_servNode.m_sessCtrl.m_releaseCmndQueueAccessLock(
                         lockTaken);
                 }
+
+                m_currFastCommitCmnd = 0;
+                m_fastCommitOn = false;
                 throw new Exception(exception.Message);
             }
         }
