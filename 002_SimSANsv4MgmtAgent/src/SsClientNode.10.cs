@@ -37,6 +37,8 @@ namespace SimSANs_v4_MgmtAgent
                 if (theClient.m_socketSession == null) { throw new Exception("null socketSession"); }
 
                 bytesRead = theClient.m_socketSession.EndReceive(asyn);
+                // data arrived: the receive timeout counts again from its start
+                theClient.m_dataRecvTov = 10;
 
                 if (theClient.m_isBuffNew)
                 {
