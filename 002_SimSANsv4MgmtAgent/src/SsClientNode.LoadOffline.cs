@@ -19,7 +19,7 @@ namespace SimSANs_v4_MgmtAgent
             SsLoadSaveEngineInfoHeader      engInfoHdr = null;
             bool                            isEndNodeLocked = false;
             bool                            isCmndQueLocked = false;
-            int                             buffOffset;
+            int                             leftSize;
 
             try
             {
@@ -87,7 +87,7 @@ namespace SimSANs_v4_MgmtAgent
                 
                 
                 int                         respPayloadLen = 0;
-                buffOffset = resp.m_xmitBuff.Length - 168;
+                leftSize = resp.m_xmitBuff.Length - 168;
 
                 SsLoadSaveEngineInfoHeader  respHdr = new SsLoadSaveEngineInfoHeader();
                 respHdr.m_engineId = engInfoHdr.m_engineId;
@@ -119,7 +119,7 @@ namespace SimSANs_v4_MgmtAgent
                     __loadSanNodeData(respHdr, engDirName, reqEngineNode);
                 }
 
-                respPayloadLen = respHdr.m_setDataIntoBuff( ref resp.m_xmitBuff, ref resp.m_xmitBuffLen, ref buffOffset );
+                respPayloadLen = respHdr.m_setDataIntoBuff( ref resp.m_xmitBuff, ref resp.m_xmitBuffLen, ref leftSize );
                 resp.m_status = 0;
                 resp.m_reason = 0;
                 resp.m_payloadLen = (uint)respPayloadLen;

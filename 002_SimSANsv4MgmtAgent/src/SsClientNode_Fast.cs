@@ -485,7 +485,7 @@ namespace SimSANs_v4_MgmtAgent
             string s = "(" + m.Name + ") >> ";
             int hostConfigIdx = (int)cmndHdr.m_reserved;
             int newLunAssignedIdx = (int)cmndHdr.m_reserved_1;
-            int diskSizeGB = (int)cmndHdr.m_reserved_2;
+            int newLunDevId = (int)cmndHdr.m_reserved_2;
             string opName = "lu add new lun";
             bool lckStatus = false;
 
@@ -558,7 +558,7 @@ namespace SimSANs_v4_MgmtAgent
                                             + ":00:"
                                             + (newLunAssignedIdx + 1).ToString("X2")
                                             + "|"
-                                            + diskSizeGB.ToString()
+                                            + newLunDevId.ToString()
                                             + "|512|10|0|0|4|50|91|0|0|2"
                                             + "|FENTALIASimSANs_Disk____v4.0";
                     if (numLuNum == 0)
