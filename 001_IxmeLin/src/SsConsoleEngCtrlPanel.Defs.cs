@@ -401,7 +401,7 @@ namespace IxmeLin
         //--------------------------------
         public const int TRACE_ITEM_TYPE_NONE     = 0;
 
-        // FC frame (TRACE_ITEM_TYPE_FC_TITLE also serves as a 100 ms sleep and a WWN offset)
+        // FC frame
         public const int TRACE_ITEM_TYPE_FC_TITLE = 100;
         public const int TRACE_ITEM_TYPE_FC_SOF   = 101;
         public const int TRACE_ITEM_TYPE_FC_CRC   = 102;

@@ -46,11 +46,6 @@ namespace IxmeLin
         public const int TRACE_ITEM_TYPE_FC_GS_GIDFF_RESP_PID = 3032;
         public const int TRACE_ITEM_TYPE_FC_GS_GIDFF_ENTRY_TITLE = 3034;
 
-        /// <summary>
-        /// These sizes and node types are numeric constants. GID_FF request decoding reuses
-        /// SANSW_NODE_TYPE_PORT_MXID as its required payload length, so changing it changes that
-        /// check too.
-        /// </summary>
         public const int SANSW_NODE_TYPE_PORT_FRMSIZE = 19;
         public const int SANSW_NODE_TYPE_PORT_LOGI = 22;
         public const int SANSW_NODE_TYPE_PORT_MXID = 24;
@@ -71,10 +66,10 @@ namespace IxmeLin
             uint taskCode = traceEntry.m_taskCode;
             uint fc4DataFlags = traceEntry.m_fc4DataFlags;
 
-            // Only a payload of exactly 24 bytes (the value of SANSW_NODE_TYPE_PORT_MXID) is
+            // Only a payload of exactly 24 bytes is
             // decoded. Any other length adds no child nodes. Every fixed index below, up to 23,
             // relies on this.
-            if (nodeByteLen != SANSW_NODE_TYPE_PORT_MXID)
+            if (nodeByteLen != 24)
             {
                 return;
             }
@@ -620,7 +615,7 @@ namespace IxmeLin
             tempOffset = 19;
             srvParmNode = new SsTraceItemNode(TRACE_ITEM_TYPE_FC_ELS_PRLI_SRVP_TGT, subTitleOffset, subTitleLen);
             fc4Title = "Target Function = ";
-            srvParmNode.Text = fc4Title + (((tempInt1 & ENG_SAVE_OUTSTD_NODE) > 0) ? "ON" : "OFF");
+            srvParmNode.Text = fc4Title + (((tempInt1 & 0x00000010) > 0) ? "ON" : "OFF");
             itemNode.Nodes.Add(srvParmNode);
 
             subTitleOffset = itemOffset + 15;

@@ -89,7 +89,7 @@ namespace IxmeLin
             byte flags = (byte)traceEntry.m_fc4DataFlags;
 
             //- check data length
-            if (item_len < SANSW_NODE_TYPE_SW_MOD_CPU_ID /*32*/)
+            if (item_len < 32 /*32*/)
             {
                 return;
             }
@@ -206,10 +206,7 @@ namespace IxmeLin
 
             //- Additional FCP_CDP Length (ADDALEN)
             o = item_o + 11;
-            // SANSW_NODE_TYPE_PORT_MAC only supplies the number 11 here, and the other
-            // SANSW_NODE_TYPE_* constants below are used the same way; changing any of them moves
-            // the decoded byte.
-            j = SANSW_NODE_TYPE_PORT_MAC /*11*/;
+            j = 11 /*11*/;
             d_len = 1;
             nodeWk = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_ADD_CDB_LEN, o, d_len);
             s = "Additional FCP_CDP Length = 0x";
@@ -221,7 +218,7 @@ namespace IxmeLin
 
             //- RD DATA
             o = item_o + 11;
-            j = SANSW_NODE_TYPE_PORT_MAC /*11*/;
+            j = 11 /*11*/;
             d_len = 1;
             nodeWk = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_RD_DATA, o, d_len);
             s = "RDDATA = ";
@@ -230,7 +227,7 @@ namespace IxmeLin
 
             //- WR DATA
             o = item_o + 11;
-            j = SANSW_NODE_TYPE_PORT_MAC /*11*/;
+            j = 11 /*11*/;
             d_len = 1;
             nodeWk = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_WR_DATA, o, d_len);
             s = "WRDATA = ";
@@ -240,8 +237,8 @@ namespace IxmeLin
             //
             //- CDB (title)
             SsTraceItemNode nodeWkCdb;
-            o = item_o + SANSW_NODE_TYPE_PORT_BB /*12*/;
-            j = SANSW_NODE_TYPE_PORT_BB /*12*/;
+            o = item_o + 12 /*12*/;
+            j = 12 /*12*/;
             d_len = 16;
             nodeWkCdb = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_TITLE, o, d_len);
             s = "FCP_CDB (";
@@ -283,7 +280,7 @@ namespace IxmeLin
                 case 0x12:
                     //
                     o_cdb = o + 0;
-                    j = SANSW_NODE_TYPE_PORT_BB /*12*/;
+                    j = 12 /*12*/;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_INQ_CMD, o_cdb, d_len_cdb);
                     s = "SCSI OP Code = 0x";
@@ -291,7 +288,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 1;
-                    j = SANSW_NODE_TYPE_PORT_RXBUF /*13*/;
+                    j = 13 /*13*/;
                     d_len_cdb = 1;
                     bool bln_evpd;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_INQ_EVPD, o_cdb, d_len_cdb);
@@ -303,7 +300,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 2;
-                    j = SANSW_NODE_TYPE_PORT_EXCH_ALLOC /*14*/;
+                    j = 14 /*14*/;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_INQ_PAGE, o_cdb, d_len_cdb);
                     s = "Page Code = 0x" + ba[j].ToString("X2");
@@ -331,7 +328,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 3;
-                    j = SANSW_NODE_TYPE_PORT_EXCH_FREE /*15*/;
+                    j = 15 /*15*/;
                     d_len_cdb = 2;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_INQ_LEN, o_cdb, d_len_cdb);
                     // The allocation length is shown as two big-endian bytes, CDB bytes 3 and 4;
@@ -341,7 +338,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 5;
-                    j = SANSW_NODE_TYPE_PORT_VSAN /*17*/;
+                    j = 17 /*17*/;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_INQ_CTRL, o_cdb, d_len_cdb);
                     s = "Control = 0x" + ba[j].ToString("X2");
@@ -351,7 +348,7 @@ namespace IxmeLin
                 //
                 case 0xA0:
                     o_cdb = o + 0;
-                    j = SANSW_NODE_TYPE_PORT_BB /*12*/;
+                    j = 12 /*12*/;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RLC_CMD, o_cdb, d_len_cdb);
                     s = "SCSI OP Code = 0x";
@@ -359,7 +356,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 2;
-                    j = SANSW_NODE_TYPE_PORT_EXCH_ALLOC /*14*/;
+                    j = 14 /*14*/;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RLC_SELRPT, o_cdb, d_len_cdb);
                     s = "Select Report = 0x" + ba[j].ToString("X2");
@@ -369,7 +366,7 @@ namespace IxmeLin
                     // The Report LUNs allocation length occupies CDB bytes 6 to 9 (payload 18 to
                     // 21) and control is CDB byte 11; bytes 1 and 3 to 5 are not shown.
                     o_cdb = o + 6;
-                    j = SANSW_NODE_TYPE_PORT_VLAN /*18*/;
+                    j = 18 /*18*/;
                     d_len_cdb = 4;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RLC_LEN, o_cdb, d_len_cdb);
                     s = "Allocation Length = 0x" + ba[j].ToString("X2") + ba[j + 1].ToString("X2") + ba[j + 2].ToString("X2") + ba[j + 3].ToString("X2");
@@ -377,7 +374,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 11;
-                    j = SANSW_NODE_TYPE_PORT_MX_ROOT /*23*/;
+                    j = 23 /*23*/;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RLC_CTRL, o_cdb, d_len_cdb);
                     s = "Control = 0x" + ba[j].ToString("X2");
@@ -387,7 +384,7 @@ namespace IxmeLin
                 //
                 case 0x25:
                     o_cdb = o + 0;
-                    j = SANSW_NODE_TYPE_PORT_BB /*12*/;
+                    j = 12 /*12*/;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RDCAP_CMD, o_cdb, d_len_cdb);
                     s = "SCSI OP Code = 0x";
@@ -395,7 +392,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 2;
-                    j = SANSW_NODE_TYPE_PORT_EXCH_ALLOC /*14*/;
+                    j = 14 /*14*/;
                     // The Read Capacity LBA is CDB bytes 2 to 5, concatenated big-endian in hex
                     // with no numeric conversion; control is CDB byte 9.
                     d_len_cdb = 4;
@@ -405,7 +402,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 9;
-                    j = SANSW_NODE_TYPE_PORT_LOGI_ROOT /*21*/;
+                    j = 21 /*21*/;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RDCAP_CTRL, o_cdb, d_len_cdb);
                     s = "Control = 0x" + ba[j].ToString("X2");
@@ -416,8 +413,8 @@ namespace IxmeLin
 
             //- 
             //- FCP_DL
-            o = item_o + SANSW_NODE_TYPE_PORT_ADJ_WWN /*28*/;
-            j = SANSW_NODE_TYPE_PORT_ADJ_WWN /*28*/;
+            o = item_o + 28 /*28*/;
+            j = 28 /*28*/;
             d_len = 4;
             nodeWk = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_DL, o, d_len);
             s = "FCP_DL = 0x";
@@ -443,7 +440,7 @@ namespace IxmeLin
             byte flags = (byte)traceEntry.m_fc4DataFlags;
 
             //- check data length
-            if (item_len!= SANSW_NODE_TYPE_PORT_BB /*12*/)
+            if (item_len!= 12 /*12*/)
             {
                 return;
             }

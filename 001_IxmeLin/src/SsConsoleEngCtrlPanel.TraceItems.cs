@@ -82,10 +82,8 @@ namespace IxmeLin
                     traceCommon_getFcHeader(theEntry.m_traceBuff, itemOffset, itemLen, fcHdrTitle);
 
                     // The payload starts after the 4-byte SOF and the 24-byte FC header, so 4 + 24
-                    // = 28. This reuses SANSW_NODE_TYPE_PORT_ADJ_WWN only because its value is 28,
-                    // as the trailing note says. If that constant changes, this offset moves with
-                    // it.
-                    itemOffset = SANSW_NODE_TYPE_PORT_ADJ_WWN; // 28
+                    // = 28.
+                    itemOffset = 28; // 28
                     // This length subtracts 36 bytes of framing: SOF 4, header 24, CRC 4 and EOF
                     // 4. A 100-byte capture gives a 64-byte payload at offsets 28..91. A capture
                     // shorter than 36 bytes gives a negative length.

@@ -116,7 +116,7 @@ namespace IxmeLin
                     m_nodeAccessLock.ReleaseMutex();
                     isNodeLock = false;
 
-                    Thread.Sleep(TRACE_ITEM_TYPE_FC_TITLE);
+                    Thread.Sleep(100);
                 }
                 m_writeLog("Worker thread exiting ...", 0);
             }
@@ -746,7 +746,7 @@ namespace IxmeLin
                 SsStartStopTrace startStopTrace = new SsStartStopTrace(startStopVal, m_selectedTraceEntityType, m_selectedTraceEntityIdx, m_selectedTraceAdaptIdx, m_selectedTracePortIdx);
 
                 uint cmndId = m_engNode.m_servNode.m_sessCtrl.m_getNextCmndId();
-                uint destNodeType = (uint)((isTraceStart == true) ? SANSW_NODE_TYPE_PORT_MAC: SANSW_NODE_TYPE_PORT_BB);
+                uint destNodeType = (uint)((isTraceStart == true) ? SsConst.CMND_CODE_START_TRACE: SsConst.CMND_CODE_STOP_TRACE);
                 uint destNodeId = 1;
                 SsPacket cmd = new SsPacket(cmndId, destNodeType, 1, destNodeId, m_engNode.m_servNode.m_localConsoleClientId, m_engNode.m_engineId, 15, 1);
 
@@ -880,7 +880,7 @@ namespace IxmeLin
 
             if (traceEntry.m_proto == 2)
             {
-                int fcOffset = SANSW_NODE_TYPE_SW_MOD_CPU_ID;
+                int fcOffset = 32;
                 // The last 8 bytes of the captured frame are treated as trailer. The 4-byte
                 // checksum is rewritten at actualLen, so the buffer must hold at least m_actualLen
                 // bytes. If m_actualLen is below 8, actualLen goes negative and the fcOffset check
@@ -929,7 +929,7 @@ namespace IxmeLin
                     traceEntry.m_traceBuff[crcOffset + 3] = crcArr[0];
                 }
 
-                for (int i = 0; i < SANSW_NODE_TYPE_SW_MOD_CPU_ID; i++)
+                for (int i = 0; i < 32; i++)
                 {
                     m_k12text = m_k12text + "|" + fakeFcoeHdr[i].ToString("x2");
                 }

@@ -303,23 +303,23 @@ namespace IxmeLin {
 
                 if (traceEntry.m_proto == (uint)eSsTraceProtoType.SS_TRACE_PROTO_TYPE_FC)
                 {
-                    // Entries whose captured length is below the named minimum are dropped without
+                    // Entries whose captured length is below 36 bytes are dropped without
                     // a log line or a tree node, so the tree can hold fewer nodes than the
                     // collected entry count and trace ids can show gaps. (m_traceBuff itself always
                     // holds 192 bytes.)
-                    if (traceEntry.m_actualLen < SANSW_NODE_TYPE_PORT_DATA_RATE_CONF)
+                    if (traceEntry.m_actualLen < 36)
                     {
                         continue;
                     }
 
                     traceCommon_saveWiresharkK12(traceEntry);
 
-                    byte[] frmHeader = new byte[SANSW_NODE_TYPE_PORT_MXID];
+                    byte[] frmHeader = new byte[24];
 
                     // The 20-byte frame header is copied from offset 4, so the first four bytes of
                     // the buffer (the SOF word) are skipped; frmHeader[0] is R_CTL, [1..3] D_ID,
                     // [4] CS_CTL, [5..7] S_ID, [8] TYPE, [16..17] OX_ID and [18..19] RX_ID.
-                    Array.Copy(traceEntry.m_traceBuff, 4, frmHeader, 0, SANSW_NODE_TYPE_PORT_MXID);
+                    Array.Copy(traceEntry.m_traceBuff, 4, frmHeader, 0, 24);
 
                     tmpStr = "";
                     tmpStr += "[" + traceEntry.m_traceId.ToString("D4") + "] [" + timeStr + "] ";
@@ -355,23 +355,23 @@ namespace IxmeLin {
                     // The FIP and FCoE branches each check a different minimum length; both must
                     // still cover the address block plus the 10- or 46-byte header copied below,
                     // or Array.Copy throws and stops the whole load.
-                    if (traceEntry.m_actualLen < SANSW_NODE_TYPE_PORT_ADJ_WWN)
+                    if (traceEntry.m_actualLen < 28)
                     {
                         continue;
                     }
 
                     traceCommon_saveWiresharkK12(traceEntry);
 
-                    byte[] msgHdr = new byte[SANSW_NODE_TYPE_PORT_VLAN];
+                    byte[] msgHdr = new byte[18];
 
                     // The first bytes hold the Ethernet addresses: destination MAC in bytes 0 to
                     // 5, source MAC in bytes 6 to 11. The FIP and FCoE headers are read from the
                     // offset right after this copied block.
-                    Array.Copy(traceEntry.m_traceBuff, 0, msgHdr, 0, SANSW_NODE_TYPE_PORT_VLAN);
+                    Array.Copy(traceEntry.m_traceBuff, 0, msgHdr, 0, 18);
 
                     byte[] fipHdr = new byte[10];
 
-                    Array.Copy(traceEntry.m_traceBuff, SANSW_NODE_TYPE_PORT_VLAN, fipHdr, 0, 10);
+                    Array.Copy(traceEntry.m_traceBuff, 18, fipHdr, 0, 10);
 
                     // The descriptor list length is read big-endian from bytes 6 and 7 of the FIP
                     // header and counts 4-byte words; bytes 0x00 and 0x03 give 3 and are shown as
@@ -409,22 +409,22 @@ namespace IxmeLin {
                 else if (traceEntry.m_proto == (uint)eSsTraceProtoType.SS_TRACE_PROTO_TYPE_FCOE)
                 {
                     // Same silent skip as the FC branch, using the FCoE minimum length.
-                    if (traceEntry.m_actualLen < SANSW_NODE_TYPE_SW_MOD_CPU_ID)
+                    if (traceEntry.m_actualLen < 32)
                     {
                         continue;
                     }
 
                     traceCommon_saveWiresharkK12(traceEntry);
 
-                    byte[] msgHdr = new byte[SANSW_NODE_TYPE_PORT_VLAN];
+                    byte[] msgHdr = new byte[18];
 
-                    Array.Copy(traceEntry.m_traceBuff, 0, msgHdr, 0, SANSW_NODE_TYPE_PORT_VLAN);
+                    Array.Copy(traceEntry.m_traceBuff, 0, msgHdr, 0, 18);
 
                     byte[] fcoeHdr = new byte[46];
 
                     // Only the address block is shown for FCoE; the 46-byte header copy is not
                     // used further in this method.
-                    Array.Copy(traceEntry.m_traceBuff, SANSW_NODE_TYPE_PORT_VLAN, fcoeHdr, 0, 46);
+                    Array.Copy(traceEntry.m_traceBuff, 18, fcoeHdr, 0, 46);
 
                     tmpStr = "";
                     tmpStr += "[" + traceEntry.m_traceId.ToString("D4") + "] [" + timeStr + "] ";
