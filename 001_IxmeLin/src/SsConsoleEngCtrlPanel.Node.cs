@@ -69,9 +69,9 @@ namespace IxmeLin
 				nlScdsiDevAtt.Nodes.Add(nlScdsiDevAttList) ;
 
 				nlScdsiDevAttList = new SsSanNodeTreeNode("INQUIRY String", SANNODE_TREENODE_TYPE_AL_SCSIDEV_INQSTR, pScsiDevTreeNode, nlScdsiDevAtt, hostId, sanNodeType, 0) ;
-				// The INQUIRY bytes are formatted with a length of SANSW_NODE_TYPE_PORT_ADJ_WWN
+				// The INQUIRY bytes are formatted with a length of 28
 				// and underscores shown as spaces.
-				nlScdsiDevAttList.m_itemValue = SsConst.ssByteArrayToString(scsiDevData.m_inqStrCharArray, SANSW_NODE_TYPE_PORT_ADJ_WWN).Replace("_", " ") ;
+				nlScdsiDevAttList.m_itemValue = SsConst.ssByteArrayToString(scsiDevData.m_inqStrCharArray, 28).Replace("_", " ") ;
 				nlScdsiDevAttList.Text = nlScdsiDevAttList.m_itemName+": "+nlScdsiDevAttList.m_itemValue ;
 				nlScdsiDevAtt.Nodes.Add(nlScdsiDevAttList) ;
 
@@ -169,7 +169,7 @@ namespace IxmeLin
 				nlScsiDevAtt.Nodes.Add(nlScsiDevAttList) ;
 
 				nlScsiDevAttList = new SsSanNodeTreeNode("INQUIRY String", SANNODE_TREENODE_TYPE_AL_TGTLUN_INQSTR, pTgtLunTreeNode, nlScsiDevAtt, devId, sanNodeType, 0) ;
-				nlScsiDevAttList.m_itemValue = SsConst.ssByteArrayToString(tgtLunData.m_inqStrCharArray, SANSW_NODE_TYPE_PORT_ADJ_WWN).Replace("_", " ") ;
+				nlScsiDevAttList.m_itemValue = SsConst.ssByteArrayToString(tgtLunData.m_inqStrCharArray, 28).Replace("_", " ") ;
 				nlScsiDevAttList.Text = nlScsiDevAttList.m_itemName+": "+nlScsiDevAttList.m_itemValue ;
 				nlScsiDevAtt.Nodes.Add(nlScsiDevAttList) ;
 

@@ -127,13 +127,13 @@ namespace IxmeLin
 			}
 			else if (entity.m_nodeType == (uint)SsNodeType.SW)
 			{
-				port.m_wwpn[0] = SANSW_NODE_TYPE_SW_MOD_CPU_CNT;
+				port.m_wwpn[0] = 0x21;
 				port.m_wwpn[1] = (byte)(entity.m_nodeIdx);
 				port.m_wwpn[5] = (byte)(adapt.m_adaptIdx);
 				port.m_wwpn[6] = (byte)(port.m_portIdx);
 				port.m_wwpn[7] = 0x04;
 
-				port.m_wwnn[0] = SANSW_NODE_TYPE_SW_MOD_CPU_ID;
+				port.m_wwnn[0] = 0x20;
 				port.m_wwnn[1] = (byte)(entity.m_nodeIdx);
 				port.m_wwnn[5] = (byte)(adapt.m_adaptIdx);
 				port.m_wwnn[6] = (byte)(port.m_portIdx);
@@ -323,13 +323,13 @@ namespace IxmeLin
 			}
 			else if (entity.m_nodeType == (uint)SsNodeType.SW)
 			{
-				port.m_wwpn[0] = SANSW_NODE_TYPE_SW_MOD_CPU_CNT;
+				port.m_wwpn[0] = 0x21;
 				port.m_wwpn[1] = (byte)(entity.m_nodeIdx);
 				port.m_wwpn[5] = (byte)(adapt.m_adaptIdx);
 				port.m_wwpn[6] = (byte)(portIdx);
 				port.m_wwpn[7] = 0x04;
 
-				port.m_wwnn[0] = SANSW_NODE_TYPE_SW_MOD_CPU_ID;
+				port.m_wwnn[0] = 0x20;
 				port.m_wwnn[1] = (byte)(entity.m_nodeIdx);
 				port.m_wwnn[5] = (byte)(adapt.m_adaptIdx);
 				port.m_wwnn[6] = (byte)(portIdx);

@@ -118,7 +118,7 @@ namespace IxmeLin
 
 							byte[] devMxId = new byte[8];
 							devMxId[0] = 101;
-							devMxId[1] = (byte)SANSW_NODE_TYPE_PORT_MXID;
+							devMxId[1] = 24;
 							devMxId[2] = 90;
 							devMxId[3] = 4;
 							devMxId[4] = 0;

@@ -112,7 +112,7 @@ namespace IxmeLin
                 myFscmtProgBar.Show();
                 isMyFscmtProgBarLoaded = true;
 
-                System.Threading.Thread.Sleep(TRACE_ITEM_TYPE_FC_TITLE);
+                System.Threading.Thread.Sleep(100);
             }
             catch (Exception ex)
             {
@@ -572,7 +572,7 @@ namespace IxmeLin
                 myFscmtProgBar.Show();
                 isMyFscmtProgBarLoaded = true;
 
-                System.Threading.Thread.Sleep(TRACE_ITEM_TYPE_FC_TITLE);
+                System.Threading.Thread.Sleep(100);
             }
             catch (Exception ex)
             {
@@ -694,7 +694,7 @@ namespace IxmeLin
 
                 //
                 // Get queue depth
-                int queDepth = SANSW_NODE_TYPE_SW_MOD_CPU_ID;
+                int queDepth = 32;
 
                 // Blank text is refused; values from 0 downward become 1 and values above 256
                 // become 256, e.g. 0 → 1 and 512 → 256.
@@ -870,7 +870,7 @@ namespace IxmeLin
                 myFscmtProgBar.Show();
                 isMyFscmtProgBarLoaded = true;
 
-                System.Threading.Thread.Sleep(TRACE_ITEM_TYPE_FC_TITLE);
+                System.Threading.Thread.Sleep(100);
             }
             catch (Exception ex)
             {

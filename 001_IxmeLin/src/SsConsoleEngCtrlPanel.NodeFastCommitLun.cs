@@ -453,7 +453,7 @@ namespace IxmeLin
 				myFscmtProgBar = new SsProgressBar("Scanning SCSI devices for host[" + nodeArrayIdx + "]");
 				myFscmtProgBar.Show();
 				isMyFscmtProgBarLoaded = true;
-				Thread.Sleep(TRACE_ITEM_TYPE_FC_TITLE);
+				Thread.Sleep(100);
 			}
 			catch (Exception ex)
 			{
@@ -486,8 +486,8 @@ namespace IxmeLin
 
 			// The arithmetic is unchecked ulong and wraps silently. Example: lunId 1000 gives
 			// 1999^3 = 7,988,005,999. That value is added to the WWN, together with the capacity
-			// shifted left by the named constant.
-			ulong tgtSn = (tgtWwn + ((lunId + 999) * (lunId + 999) * (lunId + 999)) + (lunCap << (SANSW_NODE_TYPE_PORT_SFP)));
+			// shifted left by 39 bits.
+			ulong tgtSn = (tgtWwn + ((lunId + 999) * (lunId + 999) * (lunId + 999)) + (lunCap << 39));
 
 			SsConst.ssUint64ToWwn(tgtSn, lun.m_devSn);
 
@@ -495,7 +495,7 @@ namespace IxmeLin
 			{
 				// Each serial byte is masked and offset from 0x41 ('A'), so the serial is built
 				// from characters counted up from 'A' rather than raw binary.
-				lun.m_devSn[i] = (byte)((lun.m_devSn[i] & SANSW_NODE_TYPE_PORT_EXCH_FREE) + 0x41);
+				lun.m_devSn[i] = (byte)((lun.m_devSn[i] & 0x0F) + 0x41);
 			}
 
 			System.Array.Copy(lunWwn, 0, lun.m_devWwid, 0, 8);
@@ -528,18 +528,18 @@ namespace IxmeLin
 				if (tgtEnt.m_scsiDevs.Count > 0)
 				{
 					SsOneNodeScsiDev lastEnt = (SsOneNodeScsiDev)tgtEnt.m_scsiDevs[tgtEnt.m_scsiDevs.Count - 1];
-					System.Array.Copy(lastEnt.m_inqStrCharArray, newLun.m_inqStrCharArray, SANSW_NODE_TYPE_SW_MOD_CPU_ID);
+					System.Array.Copy(lastEnt.m_inqStrCharArray, newLun.m_inqStrCharArray, 32);
 				}
 				else
 				{
 					String initinqStr = "FENTALIASimSANs Disk    v4.0";
 					byte[] inqStrBytes = SsConst.ssStringToByteArray(initinqStr);
-					System.Array.Copy(inqStrBytes, newLun.m_inqStrCharArray, SANSW_NODE_TYPE_PORT_ADJ_WWN);
+					System.Array.Copy(inqStrBytes, newLun.m_inqStrCharArray, 28);
 				}
 
 				// The byte casts keep only the low 8 bits, so device index 256 and index 0 produce
 				// the same WWN. The last byte is the unit's list index plus one.
-				byte[] localWwn = {0x65, SANSW_NODE_TYPE_PORT_MXID, 0x5a, 0x04, 0x00, (byte)devIdx, 0x00, (byte)(nextTgtLunIdx + 1) };
+				byte[] localWwn = {0x65, 0x18, 0x5a, 0x04, 0x00, (byte)devIdx, 0x00, (byte)(nextTgtLunIdx + 1) };
 				_calcTgtDevSnAndWwid(newLun, localWwn);
 
 				tgtEnt.m_scsiDevs.Add(newLun);
@@ -655,7 +655,7 @@ namespace IxmeLin
 				myFscmtProgBar = new SsProgressBar("Adding new LUN for device[" + nodeArrayIdx + "]");
 				myFscmtProgBar.Show();
 				isMyFscmtProgBarLoaded = true;
-				Thread.Sleep(TRACE_ITEM_TYPE_FC_TITLE);
+				Thread.Sleep(100);
 			}
 			catch (Exception ex)
 			{

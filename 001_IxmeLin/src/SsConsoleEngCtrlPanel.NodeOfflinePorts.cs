@@ -96,7 +96,7 @@ namespace IxmeLin
                                 // value when enabling and 3 when disabling. The protocol is set to
                                 // 1 for FCoE and 0 for Fibre Channel. The data rate and SFP
                                 // handlers later reject settings that conflict with these values.
-                                port1.m_sfpType = (uint)(wk_adaptEntity.m_isFcoe == 1u ? SANSW_NODE_TYPE_SW_MOD_CPU_CNT : 3);
+                                port1.m_sfpType = (uint)(wk_adaptEntity.m_isFcoe == 1u ? 33 : 3);
                                 port1.m_protocol = (uint)(wk_adaptEntity.m_isFcoe == 1u ? 1 : 0);
                             }
 

@@ -90,7 +90,7 @@ namespace IxmeLin
       lineCard.Controls.Add(focusPanel);
       focusPanel.BackColor = System.Drawing.Color.Black;
       focusPanel.BorderStyle = BorderStyle.FixedSingle;
-      focusPanel.Location = new Point(645, SANSW_NODE_TYPE_PORT_EXCH_FREE);
+      focusPanel.Location = new Point(645, 15);
       focusPanel.Size = new System.Drawing.Size(9, 9);
       focusPanel.Visible = false;
       // The focus marker is appended per card, so its index in sanSwLcFocusArray equals the order
@@ -129,11 +129,11 @@ namespace IxmeLin
           
           // Each column is one port width plus 1 pixel apart; column c of a group g is at 75 +
           // 4*(g+1) + c*(width+1).
-          pX = startOffset + ((i / 2) * (SANSW_NODE_TYPE_PORT_EXCH_FREE + 1));
+          pX = startOffset + ((i / 2) * (15 + 1));
           pY1 = pY;
 
           sanSwLcPort.Location = new Point(pX, pY1);
-          sanSwLcPort.Size = new System.Drawing.Size(SANSW_NODE_TYPE_PORT_EXCH_FREE, SANSW_NODE_TYPE_PORT_EXCH_FREE);
+          sanSwLcPort.Size = new System.Drawing.Size(15, 15);
           sanSwLcPort.BackColor = System.Drawing.Color.Gray;
           sanSwLcPort.BorderStyle = BorderStyle.FixedSingle;
 
@@ -171,11 +171,11 @@ namespace IxmeLin
             startOffset += 4;
           }
           
-          pX = startOffset + (((i - 1) / 2) * (SANSW_NODE_TYPE_PORT_EXCH_FREE + 1));
+          pX = startOffset + (((i - 1) / 2) * (15 + 1));
           pY1 = pY;
 
           sanSwLcPort.Location = new Point(pX, pY1);
-          sanSwLcPort.Size = new System.Drawing.Size(SANSW_NODE_TYPE_PORT_EXCH_FREE, SANSW_NODE_TYPE_PORT_EXCH_FREE);
+          sanSwLcPort.Size = new System.Drawing.Size(15, 15);
           sanSwLcPort.BackColor = System.Drawing.Color.Gray;
           sanSwLcPort.BorderStyle = BorderStyle.FixedSingle;
 

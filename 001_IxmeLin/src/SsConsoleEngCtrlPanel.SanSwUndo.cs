@@ -686,7 +686,7 @@ namespace IxmeLin
                     // The WWN is two leading bytes followed by the vendor bytes and then the
                     // address bytes. The MAC reuses the same six bytes, so both stay unique per
                     // switch only as long as the address base is.
-                    sw.m_swWwn[0] = (byte)SANSW_NODE_TYPE_SW_MOD_CPU_ID;
+                    sw.m_swWwn[0] = 0x20;
                     sw.m_swWwn[1] = (byte)0;
                     sw.m_swWwn[2] = vid0;
                     sw.m_swWwn[3] = vid1;

@@ -228,8 +228,8 @@ namespace IxmeLin
                             dataGridView_sns_nodeList[8, j].Value = oneSnsEntry.m_szWwpn;
                             dataGridView_sns_nodeList[9, j].Value = oneSnsEntry.m_szWwnn;
                             dataGridView_sns_nodeList[10, j].Value = oneSnsEntry.m_szMac;
-                            dataGridView_sns_nodeList[SANSW_NODE_TYPE_PORT_MAC, j].Value = oneSnsEntry.m_szFabWwn;
-                            dataGridView_sns_nodeList[SANSW_NODE_TYPE_PORT_BB, j].Value = oneSnsEntry.m_szSymName;
+                            dataGridView_sns_nodeList[11, j].Value = oneSnsEntry.m_szFabWwn;
+                            dataGridView_sns_nodeList[12, j].Value = oneSnsEntry.m_szSymName;
                         }
                         break;
                     }

@@ -303,7 +303,7 @@ namespace IxmeLin
             // Port WWN byte 1 is derived from the port index and byte 7 from the line-card index
             // plus 100. Every other byte comes from the switch WWN, so ports on the same switch
             // differ only in these two bytes.
-            newPort.m_fxWwn[1] = (Byte)((UInt32)portIdx + TRACE_ITEM_TYPE_FC_TITLE);
+            newPort.m_fxWwn[1] = (Byte)((UInt32)portIdx + 100);
             newPort.m_fxWwn[7] = (Byte)(lc.m_modIdx + 100);
 
 
