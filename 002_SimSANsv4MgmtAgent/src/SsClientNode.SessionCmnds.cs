@@ -446,7 +446,7 @@ namespace SimSANs_v4_MgmtAgent
                                 }
                             }
                             break;
-                        case SsConst.ssCmd_host_chQdepth:
+                        case SsConst.ssCmd_collect_trace:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 && cmndHdr.m_connType == 0x0001)
                                 {
@@ -464,7 +464,7 @@ namespace SimSANs_v4_MgmtAgent
                                 }
                             }
                             break;
-                        case SsConst.ssCmd_fc_hostAddIogen:
+                        case SsConst.ssCmd_get_devIoStats:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 && cmndHdr.m_connType == 0x0001)
                                 {
@@ -483,8 +483,8 @@ namespace SimSANs_v4_MgmtAgent
                             }
                             break;
                         // The assign LUN and LU unmap codes share a single handler.
-                        case SsConst.ssCmd_fc_asLun:
-                        case SsConst.ssCmd_fc_luUnMap:
+                        case SsConst.ssCmd_fc_enableIogen:
+                        case SsConst.ssCmd_fc_disableIogen:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 &&
                                     cmndHdr.m_connType == 0x0002)
@@ -524,7 +524,7 @@ namespace SimSANs_v4_MgmtAgent
                                 }
                             }
                             break;
-                        case SsConst.ssCmd_fc_luAttr:
+                        case SsConst.ssCmd_fc_scanSdev:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 &&
                                     cmndHdr.m_connType == 0x0001)
@@ -685,7 +685,7 @@ namespace SimSANs_v4_MgmtAgent
                             }
                             break;
 
-                        case SsConst.ssCmd_get_allStats:
+                        case SsConst.ssCmd_get_sns:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 && cmndHdr.m_connType == 0x0001)
                                 {
@@ -703,7 +703,7 @@ namespace SimSANs_v4_MgmtAgent
                                 }
                             }
                             break;
-                        case SsConst.ssCmd_velrinor_getStats:
+                        case SsConst.ssCmd_tracePortSelection:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 &&
                                     cmndHdr.m_connType == 0x0001)
