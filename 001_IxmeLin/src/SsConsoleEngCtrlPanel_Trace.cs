@@ -316,7 +316,7 @@ namespace IxmeLin {
 
                     byte[] frmHeader = new byte[24];
 
-                    // The 20-byte frame header is copied from offset 4, so the first four bytes of
+                    // The 24-byte frame header is copied from offset 4, so the first four bytes of
                     // the buffer (the SOF word) are skipped; frmHeader[0] is R_CTL, [1..3] D_ID,
                     // [4] CS_CTL, [5..7] S_ID, [8] TYPE, [16..17] OX_ID and [18..19] RX_ID.
                     Array.Copy(traceEntry.m_traceBuff, 4, frmHeader, 0, 24);
