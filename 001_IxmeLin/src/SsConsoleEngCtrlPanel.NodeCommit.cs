@@ -723,7 +723,7 @@ namespace IxmeLin
 
                 // Enable and disable are told apart only by this code. The completion handler
                 // reads 0x0f as Enable, so the enable constant has to stay equal to that value.
-                uint cmndCode = (uint)(enable ? SsConst.CMND_CODE_FAST_COMMIT_ENABLE_IOGEN : 0x10);
+                uint cmndCode = enable ? SsConst.CMND_CODE_FAST_COMMIT_ENABLE_IOGEN : SsConst.CMND_CODE_FAST_COMMIT_DISABLE_IOGEN;
 
                 uint cmndType = 2;
 
