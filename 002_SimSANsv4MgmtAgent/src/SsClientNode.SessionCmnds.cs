@@ -446,7 +446,7 @@ namespace SimSANs_v4_MgmtAgent
                                 }
                             }
                             break;
-                        case SsConst.ssCmd_collect_trace:
+                        case SsConst.CMND_CODE_COLLECT_TRACE:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 && cmndHdr.m_connType == 0x0001)
                                 {
@@ -464,7 +464,7 @@ namespace SimSANs_v4_MgmtAgent
                                 }
                             }
                             break;
-                        case SsConst.ssCmd_get_devIoStats:
+                        case SsConst.CMND_CODE_GET_DEV_IOSTATS:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 && cmndHdr.m_connType == 0x0001)
                                 {
@@ -483,8 +483,8 @@ namespace SimSANs_v4_MgmtAgent
                             }
                             break;
                         // The assign LUN and LU unmap codes share a single handler.
-                        case SsConst.ssCmd_fc_enableIogen:
-                        case SsConst.ssCmd_fc_disableIogen:
+                        case SsConst.CMND_CODE_FAST_COMMIT_ENABLE_IOGEN:
+                        case SsConst.CMND_CODE_FAST_COMMIT_DISABLE_IOGEN:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 &&
                                     cmndHdr.m_connType == 0x0002)
@@ -524,7 +524,7 @@ namespace SimSANs_v4_MgmtAgent
                                 }
                             }
                             break;
-                        case SsConst.ssCmd_fc_scanSdev:
+                        case SsConst.CMND_CODE_FAST_COMMIT_SCAN_SDEV:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 &&
                                     cmndHdr.m_connType == 0x0001)
@@ -685,7 +685,7 @@ namespace SimSANs_v4_MgmtAgent
                             }
                             break;
 
-                        case SsConst.ssCmd_get_sns:
+                        case SsConst.CMND_CODE_GET_SNS:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 && cmndHdr.m_connType == 0x0001)
                                 {
@@ -703,7 +703,7 @@ namespace SimSANs_v4_MgmtAgent
                                 }
                             }
                             break;
-                        case SsConst.ssCmd_tracePortSelection:
+                        case SsConst.CMND_CODE_LOAD_SAVE_TRACE_PORT_SELECTION:
                             {
                                 if ((cmndHdr.m_flags & 0x0001) > 0 &&
                                     cmndHdr.m_connType == 0x0001)

@@ -330,12 +330,7 @@ namespace SimSANs_v4_Common
 	public const uint ssCmd_save_eng = CMND_CODE_SAVE_ENG;
 	public const uint ssCmd_trace = CMND_CODE_START_TRACE;
 	public const uint ssCmd_stop_trace = CMND_CODE_STOP_TRACE;
-	public const uint ssCmd_collect_trace = CMND_CODE_COLLECT_TRACE;
-	public const uint ssCmd_get_devIoStats = CMND_CODE_GET_DEV_IOSTATS;
-	public const uint ssCmd_fc_enableIogen = CMND_CODE_FAST_COMMIT_ENABLE_IOGEN;
-	public const uint ssCmd_fc_disableIogen = CMND_CODE_FAST_COMMIT_DISABLE_IOGEN;
 	public const uint ssCmd_fc_newLun = CMND_CODE_FAST_COMMIT_ASSIGN_NEW_DEV;
-	public const uint ssCmd_fc_scanSdev = CMND_CODE_FAST_COMMIT_SCAN_SDEV;
 	public const uint ssCmd_fc_luAdd = CMND_CODE_FAST_COMMIT_LU_ADD_NEW_LUN;
 	public const uint ssCmd_fc_luAttrChange = CMND_CODE_FAST_COMMIT_LU_CHANGE_ATTR;
 	public const uint ssCmd_fc_luhosaNew = CMND_CODE_FAST_COMMIT_TGT_ADD_NEW_CLIENT;
@@ -343,8 +338,6 @@ namespace SimSANs_v4_Common
 	public const uint ssCmd_hs_newIogen = CMND_CODE_FAST_COMMIT_HOST_ADD_NEW_IOGEN;
 	public const uint ssCmd_iogen_attrChange = CMND_CODE_FAST_COMMIT_IOGEN_CHANGE_ATTR;
 	public const uint ssCmd_hs_chQdepth = CMND_CODE_FAST_COMMIT_HOST_CHANGE_QDEPTH;
-	public const uint ssCmd_get_sns = CMND_CODE_GET_SNS;
-	public const uint ssCmd_tracePortSelection = CMND_CODE_LOAD_SAVE_TRACE_PORT_SELECTION;
 	public const uint ssCmd_loadBackupConfigList = CMND_CODE_BAKCONF_LOAD_LIST;
 	public const uint ssCmd_useSelectedBackupConfig = CMND_CODE_BAKCONF_USE_IT;
 	public const uint ssCmd_saveBackupConfig = CMND_CODE_BAKCONF_SAVE_IT;
