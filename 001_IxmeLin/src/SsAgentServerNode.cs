@@ -2563,37 +2563,6 @@ namespace IxmeLin
                 // data arrived: the receive timeout counts again from its start
                 agentObj.m_dataRecvTov = 10;
 
-                if (agentObj.m_isBuffNew == true)
-                {
-                    if (iRx < SsSession.SS_SESSION_FIX_SIZE)
-                    {
-                        throw new Exception("receiver buffer too small " + iRx);
-                    }
-                    MemoryStream ms = new MemoryStream(
-                        agentObj.m_socketBuffer, 0, iRx);
-                    BinaryReader br = new BinaryReader(ms);
-                    // normal data
-                    uint signature = br.ReadUInt32();
-                    uint seqNum = br.ReadUInt32();
-                    uint cmndCnt = br.ReadUInt32();
-                    uint cmndLen = br.ReadUInt32();
-                    uint timeout = br.ReadUInt32();
-                    br.Close();
-                    ms.Close();
-
-                    if ((signature == SsSession.SIGNATURE) ||
-                        (signature == SsSession.SIGNATURE_ACK))
-                    {
-                        agentObj.m_expDataBuffLen = (int)cmndLen +
-                            SsSession.SS_SESSION_FIX_SIZE;
-                    }
-                    else
-                    {
-                        throw new Exception("unexpected data signature");
-                    }
-                    agentObj.m_isBuffNew = false;
-                }
-
                 if (iRx > 0)
                 {
                     byte[] tmpBuff = new byte[agentObj.m_dataBuffLen + iRx];
@@ -2623,48 +2592,85 @@ namespace IxmeLin
                         throw new Exception("session buffer mismatch " +
                             agentObj.m_dataBuffLen + ", " + tmpBuff.Length);
                     }
+                }
 
-                    if (agentObj.m_dataBuffLen >= agentObj.m_expDataBuffLen)
+                // A read can end inside a session header, and can hold the end of one session
+                // and the start of the next: each whole session is handed on, and what follows
+                // it is kept for the next read.
+                while (agentObj.m_dataBuffLen >= SsSession.SS_SESSION_FIX_SIZE)
+                {
+                    if (agentObj.m_isBuffNew == true)
                     {
-                       mainWindow.m_writeLog("done receivng session data " +
-                            agentObj.m_dataBuffLen + ", " +
-                            agentObj.m_expDataBuffLen + ", " +
-                            iRx,
-                            0);
+                        MemoryStream ms = new MemoryStream(
+                            agentObj.m_dataBuff, 0, SsSession.SS_SESSION_FIX_SIZE);
+                        BinaryReader br = new BinaryReader(ms);
+                        // normal data
+                        uint signature = br.ReadUInt32();
+                        uint seqNum = br.ReadUInt32();
+                        uint cmndCnt = br.ReadUInt32();
+                        uint cmndLen = br.ReadUInt32();
+                        uint timeout = br.ReadUInt32();
+                        br.Close();
+                        ms.Close();
+
+                        if (cmndLen > int.MaxValue - SsSession.SS_SESSION_FIX_SIZE)
+                        {
+                            throw new Exception("session length too large " + cmndLen);
+                        }
+                        if ((signature == SsSession.SIGNATURE) ||
+                            (signature == SsSession.SIGNATURE_ACK))
+                        {
+                            agentObj.m_expDataBuffLen = (int)cmndLen +
+                                SsSession.SS_SESSION_FIX_SIZE;
+                        }
+                        else
+                        {
+                            throw new Exception("unexpected data signature");
+                        }
+                        agentObj.m_isBuffNew = false;
                     }
-                    else
+
+                    if (agentObj.m_dataBuffLen < agentObj.m_expDataBuffLen)
                     {
-                        agentObj.m_socketSession.BeginReceive(
-                            agentObj.m_socketBuffer, 0, agentObj.m_socketBuffer.Length,
-                            SocketFlags.None, agentObj.m_pfnCallBack, agentObj);
-                        mainWindow.m_writeLog(
-                            "Continue to receive more session data " +
-                            agentObj.m_expDataBuffLen + ", " + iRx,
-                            0);
-                        return;
+                        break;
                     }
+                    mainWindow.m_writeLog("done receivng session data " +
+                        agentObj.m_dataBuffLen + ", " +
+                        agentObj.m_expDataBuffLen + ", " +
+                        iRx,
+                        0);
+
+                    // ready for a new buff
+                    agentObj.m_isBuffNew = true;
+                    agentObj.m_mainWindow.m_writeLog("Total received " + agentObj.m_expDataBuffLen, 0);
+                    byte[] restBuff = new byte[agentObj.m_dataBuffLen - agentObj.m_expDataBuffLen];
+                    Array.Copy(
+                        agentObj.m_dataBuff,
+                        agentObj.m_expDataBuffLen,
+                        restBuff,
+                        0,
+                        restBuff.Length);
+                    agentObj.m_handleSessionRecv(
+                        agentObj.m_dataBuff,
+                        agentObj.m_expDataBuffLen);
+                    agentObj.m_dataBuff = restBuff;
+                    agentObj.m_dataBuffLen = restBuff.Length;
+                }
+
+                if (agentObj.m_dataBuffLen > 0)
+                {
+                    agentObj.m_socketSession.BeginReceive(
+                        agentObj.m_socketBuffer, 0, agentObj.m_socketBuffer.Length,
+                        SocketFlags.None, agentObj.m_pfnCallBack, agentObj);
+                    mainWindow.m_writeLog(
+                        "Continue to receive more session data " +
+                        agentObj.m_expDataBuffLen + ", " + iRx,
+                        0);
                 }
                 else
                 {
-                    mainWindow.m_writeLog("done receivng session data " +
-                        agentObj.m_dataBuffLen + ", " +
-                        agentObj.m_expDataBuffLen,
-                        0);
+                    agentObj.m_waitForData();
                 }
-
-                // ready for a new buff
-                agentObj.m_isBuffNew = true;
-                agentObj.m_mainWindow.m_writeLog("Total received " + agentObj.m_dataBuff.Length, 0);
-
-                if (agentObj.m_dataBuffLen < SsSession.SS_SESSION_FIX_SIZE)
-                {
-                    throw new Exception("receiver buffer too small " +
-                        agentObj.m_dataBuffLen);
-                }
-                agentObj.m_handleSessionRecv(
-                    agentObj.m_dataBuff,
-                    agentObj.m_dataBuff.Length);
-                agentObj.m_waitForData();
             }
             catch (ObjectDisposedException)
             {

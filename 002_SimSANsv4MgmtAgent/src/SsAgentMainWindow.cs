@@ -634,42 +634,6 @@ namespace SimSANs_v4_MgmtAgent
                     }
                     rdr.Close();
                     rdrOpened = false;
-
-                    // load any new engine onto the list
-                    DirectoryInfo[] engineDirs = engDirInfo.GetDirectories();
-                    foreach (DirectoryInfo engineDir in engineDirs)
-                    {
-                        // dirInfo.Name returns the last subdirectory name, dirInfo.FullName returns the full str
-                        String engName = engineDir.Name;
-                        String engPhyPath = engineDir.Parent.FullName + "\\";
-                        bool isDup = _ssIsEngineDup(engName, engPhyPath);
-                        if (!isDup)
-                        {
-                            // Engines found by the folder scan are always recorded as local
-                            // 127.0.0.1.
-                            IPAddress ip = IPAddress.Parse(@"127.0.0.1");
-                            _ssAddNewEndNode(ip, engPhyPath, 4, engName, localEngDirFullPath);
-
-                            // save the new engine back to file
-                            if (m_engineRootNode != null)
-                            {
-                                foreach (SsClientNode node in m_engineRootNode.Nodes)
-                                {
-                                    if (node.m_engName == engName && node.m_phyPath == engPhyPath)
-                                    {
-                                        // This writes while the end node lock is still held,
-                                        // because ssSaveEndNodeIntoFile takes no lock itself. The
-                                        // node is looked up again because _ssAddNewEndNode may
-                                        // have skipped it.
-                                        ssSaveEndNodeIntoFile(node);
-                                        m_writeLog("Saved local engine[" + engPhyPath + engName + "] to end node list", 0);
-                                        break;
-                                    }
-                                }
-                            }
-                        }
-                    }//foreach
-
                 }
                 else // file does not exist
                 {
@@ -678,6 +642,41 @@ namespace SimSANs_v4_MgmtAgent
                     wr.Close();
                     wrOpened = false;
                 }
+
+                // load any new engine onto the list
+                DirectoryInfo[] engineDirs = engDirInfo.GetDirectories();
+                foreach (DirectoryInfo engineDir in engineDirs)
+                {
+                    // dirInfo.Name returns the last subdirectory name, dirInfo.FullName returns the full str
+                    String engName = engineDir.Name;
+                    String engPhyPath = engineDir.Parent.FullName + "\\";
+                    bool isDup = _ssIsEngineDup(engName, engPhyPath);
+                    if (!isDup)
+                    {
+                        // Engines found by the folder scan are always recorded as local
+                        // 127.0.0.1.
+                        IPAddress ip = IPAddress.Parse(@"127.0.0.1");
+                        _ssAddNewEndNode(ip, engPhyPath, 4, engName, localEngDirFullPath);
+
+                        // save the new engine back to file
+                        if (m_engineRootNode != null)
+                        {
+                            foreach (SsClientNode node in m_engineRootNode.Nodes)
+                            {
+                                if (node.m_engName == engName && node.m_phyPath == engPhyPath)
+                                {
+                                    // This writes while the end node lock is still held,
+                                    // because ssSaveEndNodeIntoFile takes no lock itself. The
+                                    // node is looked up again because _ssAddNewEndNode may
+                                    // have skipped it.
+                                    ssSaveEndNodeIntoFile(node);
+                                    m_writeLog("Saved local engine[" + engPhyPath + engName + "] to end node list", 0);
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                }//foreach
 
                 m_endNodeListAccessLock.ReleaseMutex();
                 isMutexLocked = false;

@@ -31,34 +31,15 @@ namespace SimSANs_v4_MgmtAgent
 
                 theClient = mainWindow.ssFindClientNode(state.m_ipAddr, state.m_phyPath, state.m_engName, state.m_nodeType, state.m_port);
                 // A logged-in node is shown by the window thread, which may not have added it to
-                // the tree yet: the node that armed the receive handles it.
-                if (theClient == null) { theClient = state.m_clientNode; }
+                // the tree yet, nor removed the listed node without a connection that it replaces:
+                // the node that armed the receive handles it.
+                if ((theClient == null) || (theClient.m_socketSession == null)) { theClient = state.m_clientNode; }
                 if (theClient == null) { throw new Exception("cannot find clientNode (" + state.m_ipAddr.ToString() + ", " + state.m_nodeType + ")"); }
                 if (theClient.m_socketSession == null) { throw new Exception("null socketSession"); }
 
                 bytesRead = theClient.m_socketSession.EndReceive(asyn);
                 // data arrived: the receive timeout counts again from its start
                 theClient.m_dataRecvTov = 10;
-
-                if (theClient.m_isBuffNew)
-                {
-                    if (bytesRead < 40) { throw new Exception("receiver buffer too small " + bytesRead); }
-                    MemoryStream theMemStream = new MemoryStream(theClient.m_socketBuffer, 0, bytesRead);
-                    BinaryReader theReader = new BinaryReader(theMemStream);
-                    UInt32 dataSign = theReader.ReadUInt32();
-                    theReader.ReadUInt32();
-                    theReader.ReadUInt32();
-                    UInt32 dataLen = theReader.ReadUInt32();
-                    theReader.ReadUInt32();
-                    theReader.Close(); theMemStream.Close();
-
-                    if ((dataSign == 1367711748u) || (dataSign == 358091328u))
-                    {
-                        theClient.m_expDataBuffLen = (int)dataLen + 40;
-                    }
-                    else { throw new Exception("unexpected data signature"); }
-                    theClient.m_isBuffNew = false;
-                }
 
                 if (bytesRead > 0)
                 {
@@ -71,25 +52,52 @@ namespace SimSANs_v4_MgmtAgent
                     theClient.m_dataBuffLen += bytesRead;
 
                     if (theClient.m_dataBuffLen != theClient.m_dataBuff.Length) { throw new Exception("session buffer mismatch " + theClient.m_dataBuffLen + ", " + theClient.m_dataBuff.Length); }
-
-                    if (theClient.m_dataBuffLen < theClient.m_expDataBuffLen)
-                    {
-                        theClient.m_socketSession.BeginReceive(theClient.m_socketBuffer, 0, theClient.m_socketBuffer.Length, SocketFlags.None, theClient.m_pfnCallBack, state);
-                        mainWindow.m_writeLog("Continue to receive more session data " + theClient.m_expDataBuffLen + ", " + bytesRead, 0);
-
-                        mainWindow.m_releaseEndNodeAccessLock(lockTaken);
-                        return;
-                    }
-                    else { mainWindow.m_writeLog("done receivng session data " + theClient.m_dataBuffLen + ", " + theClient.m_expDataBuffLen + ", " + bytesRead, 0); }
                 }
-                else { mainWindow.m_writeLog("done receivng session data " + theClient.m_dataBuffLen + ", " + theClient.m_expDataBuffLen, 0); }
+                else { throw new Exception("receiver buffer too small " + theClient.m_dataBuffLen); }
 
-                theClient.m_isBuffNew = true;
-                theClient.m_mainWindow.m_writeLog("Total received " + theClient.m_dataBuff.Length, 0);
-                if (theClient.m_dataBuffLen < 40) { throw new Exception("receiver buffer too small " + theClient.m_dataBuffLen); }
-                theClient.m_handleSessionRecv(theClient.m_dataBuff, theClient.m_dataBuff.Length);
+                // A read can end inside a session header, and can hold the end of one session and
+                // the start of the next: each whole session is handed on, and what follows it is
+                // kept for the next read.
+                while (theClient.m_dataBuffLen >= 40)
+                {
+                    if (theClient.m_isBuffNew)
+                    {
+                        MemoryStream theMemStream = new MemoryStream(theClient.m_dataBuff, 0, 40);
+                        BinaryReader theReader = new BinaryReader(theMemStream);
+                        UInt32 dataSign = theReader.ReadUInt32();
+                        theReader.ReadUInt32();
+                        theReader.ReadUInt32();
+                        UInt32 dataLen = theReader.ReadUInt32();
+                        theReader.ReadUInt32();
+                        theReader.Close(); theMemStream.Close();
 
-                theClient.m_waitForData();
+                        if (dataLen > int.MaxValue - 40) { throw new Exception("session length too large " + dataLen); }
+                        if ((dataSign == 1367711748u) || (dataSign == 358091328u))
+                        {
+                            theClient.m_expDataBuffLen = (int)dataLen + 40;
+                        }
+                        else { throw new Exception("unexpected data signature"); }
+                        theClient.m_isBuffNew = false;
+                    }
+
+                    if (theClient.m_dataBuffLen < theClient.m_expDataBuffLen) { break; }
+                    mainWindow.m_writeLog("done receivng session data " + theClient.m_dataBuffLen + ", " + theClient.m_expDataBuffLen + ", " + bytesRead, 0);
+
+                    theClient.m_isBuffNew = true;
+                    theClient.m_mainWindow.m_writeLog("Total received " + theClient.m_expDataBuffLen, 0);
+                    byte[] restBuff = new byte[theClient.m_dataBuffLen - theClient.m_expDataBuffLen];
+                    System.Array.Copy(theClient.m_dataBuff, theClient.m_expDataBuffLen, restBuff, 0, restBuff.Length);
+                    theClient.m_handleSessionRecv(theClient.m_dataBuff, theClient.m_expDataBuffLen);
+                    theClient.m_dataBuff = restBuff;
+                    theClient.m_dataBuffLen = restBuff.Length;
+                }
+
+                if (theClient.m_dataBuffLen > 0)
+                {
+                    theClient.m_socketSession.BeginReceive(theClient.m_socketBuffer, 0, theClient.m_socketBuffer.Length, SocketFlags.None, theClient.m_pfnCallBack, state);
+                    mainWindow.m_writeLog("Continue to receive more session data " + theClient.m_expDataBuffLen + ", " + bytesRead, 0);
+                }
+                else { theClient.m_waitForData(); }
 
                 mainWindow.m_releaseEndNodeAccessLock(lockTaken);
             }
@@ -169,7 +177,13 @@ namespace SimSANs_v4_MgmtAgent
                         }
                         else if (theClient.m_nodeType == 4) { theClient.ssUpdateEngNodeText(); }
                     }
-                    else if (theClient.m_socketSession.Connected) { theClient.m_waitForData(); }
+                    else if (theClient.m_socketSession.Connected)
+                    {
+                        // a receive that can't be restarted is logged: thrown here, it would end
+                        // the program and keep the end node lock
+                        try { theClient.m_waitForData(); }
+                        catch (Exception ex) { theClient.m_mainWindow.m_writeLog("Ex: Client " + theClient.m_ipAddr.ToString() + ":" + theClient.m_port + " " + func + ex.Message, 0); }
+                    }
                 }
                 if (mainWindow != null) { mainWindow.m_releaseEndNodeAccessLock(lockTaken); }
             }

@@ -831,8 +831,8 @@ namespace SimSANs_v4_MgmtAgent
 
             try
             {
-                // A trailing fragment shorter than a session header is silently ignored. It is not
-                // carried over to the next receive.
+                // A trailing fragment shorter than a session header is silently ignored; the
+                // receive hands on whole sessions and keeps what follows them for the next read.
                 while (allSessLen >= 40)
                 {
                     SsSession ssSessHdr = new SsSession();
