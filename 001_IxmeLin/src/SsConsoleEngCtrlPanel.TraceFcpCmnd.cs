@@ -89,7 +89,7 @@ namespace IxmeLin
             byte flags = (byte)traceEntry.m_fc4DataFlags;
 
             //- check data length
-            if (item_len < 32 /*32*/)
+            if (item_len < 32)
             {
                 return;
             }
@@ -206,7 +206,7 @@ namespace IxmeLin
 
             //- Additional FCP_CDP Length (ADDALEN)
             o = item_o + 11;
-            j = 11 /*11*/;
+            j = 11;
             d_len = 1;
             nodeWk = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_ADD_CDB_LEN, o, d_len);
             s = "Additional FCP_CDP Length = 0x";
@@ -218,7 +218,7 @@ namespace IxmeLin
 
             //- RD DATA
             o = item_o + 11;
-            j = 11 /*11*/;
+            j = 11;
             d_len = 1;
             nodeWk = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_RD_DATA, o, d_len);
             s = "RDDATA = ";
@@ -227,7 +227,7 @@ namespace IxmeLin
 
             //- WR DATA
             o = item_o + 11;
-            j = 11 /*11*/;
+            j = 11;
             d_len = 1;
             nodeWk = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_WR_DATA, o, d_len);
             s = "WRDATA = ";
@@ -237,8 +237,8 @@ namespace IxmeLin
             //
             //- CDB (title)
             SsTraceItemNode nodeWkCdb;
-            o = item_o + 12 /*12*/;
-            j = 12 /*12*/;
+            o = item_o + 12;
+            j = 12;
             d_len = 16;
             nodeWkCdb = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_TITLE, o, d_len);
             s = "FCP_CDB (";
@@ -280,7 +280,7 @@ namespace IxmeLin
                 case 0x12:
                     //
                     o_cdb = o + 0;
-                    j = 12 /*12*/;
+                    j = 12;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_INQ_CMD, o_cdb, d_len_cdb);
                     s = "SCSI OP Code = 0x";
@@ -288,7 +288,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 1;
-                    j = 13 /*13*/;
+                    j = 13;
                     d_len_cdb = 1;
                     bool bln_evpd;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_INQ_EVPD, o_cdb, d_len_cdb);
@@ -300,7 +300,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 2;
-                    j = 14 /*14*/;
+                    j = 14;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_INQ_PAGE, o_cdb, d_len_cdb);
                     s = "Page Code = 0x" + ba[j].ToString("X2");
@@ -328,7 +328,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 3;
-                    j = 15 /*15*/;
+                    j = 15;
                     d_len_cdb = 2;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_INQ_LEN, o_cdb, d_len_cdb);
                     // The allocation length is shown as two big-endian bytes, CDB bytes 3 and 4;
@@ -338,7 +338,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 5;
-                    j = 17 /*17*/;
+                    j = 17;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_INQ_CTRL, o_cdb, d_len_cdb);
                     s = "Control = 0x" + ba[j].ToString("X2");
@@ -348,7 +348,7 @@ namespace IxmeLin
                 //
                 case 0xA0:
                     o_cdb = o + 0;
-                    j = 12 /*12*/;
+                    j = 12;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RLC_CMD, o_cdb, d_len_cdb);
                     s = "SCSI OP Code = 0x";
@@ -356,7 +356,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 2;
-                    j = 14 /*14*/;
+                    j = 14;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RLC_SELRPT, o_cdb, d_len_cdb);
                     s = "Select Report = 0x" + ba[j].ToString("X2");
@@ -366,7 +366,7 @@ namespace IxmeLin
                     // The Report LUNs allocation length occupies CDB bytes 6 to 9 (payload 18 to
                     // 21) and control is CDB byte 11; bytes 1 and 3 to 5 are not shown.
                     o_cdb = o + 6;
-                    j = 18 /*18*/;
+                    j = 18;
                     d_len_cdb = 4;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RLC_LEN, o_cdb, d_len_cdb);
                     s = "Allocation Length = 0x" + ba[j].ToString("X2") + ba[j + 1].ToString("X2") + ba[j + 2].ToString("X2") + ba[j + 3].ToString("X2");
@@ -374,7 +374,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 11;
-                    j = 23 /*23*/;
+                    j = 23;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RLC_CTRL, o_cdb, d_len_cdb);
                     s = "Control = 0x" + ba[j].ToString("X2");
@@ -384,7 +384,7 @@ namespace IxmeLin
                 //
                 case 0x25:
                     o_cdb = o + 0;
-                    j = 12 /*12*/;
+                    j = 12;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RDCAP_CMD, o_cdb, d_len_cdb);
                     s = "SCSI OP Code = 0x";
@@ -392,7 +392,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 2;
-                    j = 14 /*14*/;
+                    j = 14;
                     // The Read Capacity LBA is CDB bytes 2 to 5, concatenated big-endian in hex
                     // with no numeric conversion; control is CDB byte 9.
                     d_len_cdb = 4;
@@ -402,7 +402,7 @@ namespace IxmeLin
                     nodeWkCdb.Nodes.Add(nodeWkCdbSub);
 
                     o_cdb = o + 9;
-                    j = 21 /*21*/;
+                    j = 21;
                     d_len_cdb = 1;
                     nodeWkCdbSub = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_CDB_RDCAP_CTRL, o_cdb, d_len_cdb);
                     s = "Control = 0x" + ba[j].ToString("X2");
@@ -413,8 +413,8 @@ namespace IxmeLin
 
             //- 
             //- FCP_DL
-            o = item_o + 28 /*28*/;
-            j = 28 /*28*/;
+            o = item_o + 28;
+            j = 28;
             d_len = 4;
             nodeWk = new SsTraceItemNode(TRACE_ITEM_TYPE_FCP_CMND_DL, o, d_len);
             s = "FCP_DL = 0x";
@@ -440,7 +440,7 @@ namespace IxmeLin
             byte flags = (byte)traceEntry.m_fc4DataFlags;
 
             //- check data length
-            if (item_len!= 12 /*12*/)
+            if (item_len!= 12)
             {
                 return;
             }
